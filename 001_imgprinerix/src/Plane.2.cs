@@ -1,5 +1,5 @@
 using System;
-using bufDef_cs;
+using Plane_str = misc.Pele.CEtx;
 using System.Drawing;
 
 namespace img_prinerix {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
-using img_prinerix.Properties;
+using Plane_str = misc.Pele.CEtx;
 
 namespace img_prinerix {
     /// <summary>

@@ -13,6 +13,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using Plane_str = misc.Pele.CEtx;
 
 
 namespace img_prinerix {

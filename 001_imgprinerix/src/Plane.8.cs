@@ -9,6 +9,11 @@ public enum TypData {
 	undefined, i8, ui8, i16, ui16, i32, ui32, i64, ui64, f32, d64
 };
 
+/// <summary>画像の復号器の列挙型．IMAGEIOは.NETのBitmap</summary>
+public enum DecImg {
+	IMAGEIO, FreeImage, IJGless, CharLs
+};
+
 /// <summary>3値使用的な値の列挙型</summary>
 public enum Bool3 {
 	false_, true_, depend_

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Plane_str = misc.Pele.CEtx;
 
 namespace img_prinerix
 {

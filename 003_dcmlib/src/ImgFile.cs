@@ -5,7 +5,6 @@ using System.Drawing;
 using buf_prinerix;
 using img_prinerix;
 using FileSysPrinerix;
-using mime_ext;
 
 namespace dcm_lib
 {
@@ -227,7 +226,7 @@ namespace dcm_lib
                     switch (di)
                     {
                         case Plane.DecImg.CharLs:
-                            m_plImg = Plane.calcPlaneFromBstrImgByCharLs(bs, Plane.Bool3.UNKNOWN, 1.0, 0.0, out strMsState);
+                            m_plImg = Plane.calcPlaneFromBstrImgByCharLs(bs, Plane.Bool3.depend_, 1.0, 0.0, out strMsState);
                             if (strMsState != null) { addError(strMsState); }
                             break;
                         case Plane.DecImg.FreeImage:
