@@ -205,10 +205,10 @@ namespace img_prinerix {
           dTmp = 0;
 
           for (int k = 0; k < m_iSmpPerPx; k++) {
-            dTmp += (double)arySrc.GetValue(iSmpPos + k);
+            dTmp += getD64Val(iSmpPos + k);
           }
 
-          aryDstn.SetValue(dTmp, iSmpBgn);
+          plDstn.setData(dTmp, y, x, 0);
         }//	for (x ..)end
       }//	for (y ..)end
 
@@ -309,7 +309,7 @@ namespace img_prinerix {
       for (int y = 0; y < m_iPxHei; ++y) {
         for (int x = 0; x < m_iPxWid; ++x) {
           iPosSrc = m_iSmpPerPx * x + m_iSmpWid * y;
-          iPosDstn = 3 * (iPxWidFric * y + x);
+          iPosDstn = 3 * (m_iPxWid * y + x);
 
           for (int iRgb = 0; iRgb < 3; ++iRgb) {
             aryDstn.SetValue(arySrc.GetValue(iPosSrc + m_aiOffByRgb[iRgb]), iPosDstn + aiRgbArg[iRgb]);
@@ -435,6 +435,8 @@ namespace img_prinerix {
       m_dRi = 0;
       m_isRi0Rs1 = true;
       m_aiOffByRgb = aiOffByRgb012;
+      m_dDataMax = Double.MinValue;
+      m_dDataMin = Double.MaxValue;
 
       IntPtr ptrScan0 = bmpDt.Scan0;
 

@@ -268,6 +268,22 @@ namespace img_prinerix
             { retPl.m_ad64Img = new Double[m_ad64Img.Length]; retPl.m_arImg = (Array)retPl.m_ad64Img; Array.Copy(m_ad64Img, retPl.m_ad64Img, m_ad64Img.Length); }
 
             retPl.isCached = isCached;
+            retPl.m_dDataMax = Double.MinValue;
+            retPl.m_dDataMin = Double.MaxValue;
+
+            switch (m_typData)
+            {
+                case TypData.i8: retPl.m_bufPl = new BufPlane(retPl.m_ai8Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
+                case TypData.ui8: retPl.m_bufPl = new BufPlane(retPl.m_aui8Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
+                case TypData.i16: retPl.m_bufPl = new BufPlane(retPl.m_ai16Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
+                case TypData.ui16: retPl.m_bufPl = new BufPlane(retPl.m_aui16Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
+                case TypData.i32: retPl.m_bufPl = new BufPlane(retPl.m_ai32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
+                case TypData.ui32: retPl.m_bufPl = new BufPlane(retPl.m_aui32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
+                case TypData.i64: retPl.m_bufPl = new BufPlane(retPl.m_ai64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
+                case TypData.ui64: retPl.m_bufPl = new BufPlane(retPl.m_aui64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
+                case TypData.f32: retPl.m_bufPl = new BufPlane(retPl.m_af32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
+                case TypData.d64: retPl.m_bufPl = new BufPlane(retPl.m_ad64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
+            }
 
             return retPl;
         }
