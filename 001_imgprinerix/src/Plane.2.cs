@@ -66,6 +66,7 @@ namespace img_prinerix {
 						bmpDat = bmpRet.LockBits(new System.Drawing.Rectangle(0, 0, bmpRet.Width, bmpRet.Height)
 							,System.Drawing.Imaging.ImageLockMode.ReadWrite,bmpRet.PixelFormat);
 						convBmp = new ConvYx2PosBmp(iWid,iHei,bmpDat.Stride,true);
+						convBmp.setSpinMirror(iSpinArg,isMirrorArg);
 
 						int iStride = bmpDat.Stride;
 						int iSz = iStride*bmpRet.Height;
@@ -98,6 +99,7 @@ namespace img_prinerix {
 						bmpDat = bmpRet.LockBits(new System.Drawing.Rectangle(0, 0, bmpRet.Width, bmpRet.Height)
 							,System.Drawing.Imaging.ImageLockMode.ReadWrite,bmpRet.PixelFormat);
 						convBmp = new ConvYx2PosBmp(iWid,iHei,bmpDat.Stride,true);
+						convBmp.setSpinMirror(iSpinArg,isMirrorArg);
 
 						int iStride = bmpDat.Stride;
 						int iSz = iStride*bmpRet.Height;
@@ -120,7 +122,7 @@ namespace img_prinerix {
 									iRet = 0;
 									for ( iRgb=0 ; iRgb<iRgbLoop ; ++iRgb ) {
 										iRet+= conv.getGrayAtYxs(iY*2,iX*2,aRgbOff[iRgb]);
-										iRet+= conv.getGrayAtYxs(iY*2+1,iX*2+1,0);
+										iRet+= conv.getGrayAtYxs(iY*2+1,iX*2+1,aRgbOff[iRgb]);
 									}
 									iRet /= (iRgb*2);
 								}
@@ -146,6 +148,7 @@ namespace img_prinerix {
 						bmpDat = bmpRet.LockBits(new Rectangle(0,0,bmpRet.Width,bmpRet.Height)
 							,System.Drawing.Imaging.ImageLockMode.ReadWrite,bmpRet.PixelFormat);
 						convBmp = new ConvYx2PosBmp(iWid,iHei,bmpDat.Stride,false);
+						convBmp.setSpinMirror(iSpinArg,isMirrorArg);
 
 						int iStride = bmpDat.Stride;
 						int iSz = iStride*bmpRet.Height;
@@ -241,6 +244,7 @@ namespace img_prinerix {
 						bmpDat = bmpRet.LockBits(new System.Drawing.Rectangle(0, 0, bmpRet.Width, bmpRet.Height)
 							,System.Drawing.Imaging.ImageLockMode.ReadWrite,bmpRet.PixelFormat);
 						convBmp = new ConvYx2PosBmp(iWid,iHei,bmpDat.Stride,true);
+						convBmp.setSpinMirror(iSpinArg,isMirrorArg);
 
 						int iStride = bmpDat.Stride;
 						int iSz = iStride*bmpRet.Height;
@@ -275,6 +279,7 @@ namespace img_prinerix {
 						bmpDat = bmpRet.LockBits(new System.Drawing.Rectangle(0, 0, bmpRet.Width, bmpRet.Height)
 							,System.Drawing.Imaging.ImageLockMode.ReadWrite,bmpRet.PixelFormat);
 						convBmp = new ConvYx2PosBmp(iWid,iHei,bmpDat.Stride,true);
+						convBmp.setSpinMirror(iSpinArg,isMirrorArg);
 
 						int iStride = bmpDat.Stride;
 						int iSz = iStride*bmpRet.Height;
@@ -299,9 +304,9 @@ namespace img_prinerix {
 									iRet = 0;
 									for ( iRgb=0 ; iRgb<iRgbLoop ; ++iRgb ) {
 										iRet+= conv.getGrayAtYxs(iY*4,iX*4,aRgbOff[iRgb]);
-										iRet+= conv.getGrayAtYxs(iY*4+2,iX*4+1,0);
-										iRet+= conv.getGrayAtYxs(iY*4+1,iX*4+2,0);
-										iRet+= conv.getGrayAtYxs(iY*4+3,iX*4+3,0);
+										iRet+= conv.getGrayAtYxs(iY*4+2,iX*4+1,aRgbOff[iRgb]);
+										iRet+= conv.getGrayAtYxs(iY*4+1,iX*4+2,aRgbOff[iRgb]);
+										iRet+= conv.getGrayAtYxs(iY*4+3,iX*4+3,aRgbOff[iRgb]);
 									}
 									iRet /= (iRgb*4);
 								}
@@ -327,6 +332,7 @@ namespace img_prinerix {
 						bmpDat = bmpRet.LockBits(new Rectangle(0,0,bmpRet.Width,bmpRet.Height)
 							,System.Drawing.Imaging.ImageLockMode.ReadWrite,bmpRet.PixelFormat);
 						convBmp = new ConvYx2PosBmp(iWid,iHei,bmpDat.Stride,false);
+						convBmp.setSpinMirror(iSpinArg,isMirrorArg);
 
 						int iStride = bmpDat.Stride;
 						int iSz = iStride*bmpRet.Height;
@@ -442,6 +448,7 @@ namespace img_prinerix {
 						bmpDat = bmpRet.LockBits(new System.Drawing.Rectangle(0, 0, bmpRet.Width, bmpRet.Height)
 							,System.Drawing.Imaging.ImageLockMode.ReadWrite,bmpRet.PixelFormat);
 						convBmp = new ConvYx2PosBmp(iWid,iHei,bmpDat.Stride,true);
+						convBmp.setSpinMirror(iSpinArg,isMirrorArg);
 
 						int iStride = bmpDat.Stride;
 						int iSz = iStride*bmpRet.Height;
@@ -480,6 +487,7 @@ namespace img_prinerix {
 						bmpDat = bmpRet.LockBits(new System.Drawing.Rectangle(0, 0, bmpRet.Width, bmpRet.Height)
 							,System.Drawing.Imaging.ImageLockMode.ReadWrite,bmpRet.PixelFormat);
 						convBmp = new ConvYx2PosBmp(iWid,iHei,bmpDat.Stride,true);
+						convBmp.setSpinMirror(iSpinArg,isMirrorArg);
 
 						int iStride = bmpDat.Stride;
 						int iSz = iStride*bmpRet.Height;
@@ -508,13 +516,13 @@ namespace img_prinerix {
 									iRet = 0;
 									for ( iRgb=0 ; iRgb<iRgbLoop ; ++iRgb ) {
 										iRet+= conv.getGrayAtYxs(iY*8,iX*8,aRgbOff[iRgb]);
-										iRet+= conv.getGrayAtYxs(iY*8+4,iX*8+1,0);
-										iRet+= conv.getGrayAtYxs(iY*8+2,iX*8+2,0);
-										iRet+= conv.getGrayAtYxs(iY*8+6,iX*8+3,0);
-										iRet+= conv.getGrayAtYxs(iY*8+1,iX*8+4,0);
-										iRet+= conv.getGrayAtYxs(iY*8+5,iX*8+5,0);
-										iRet+= conv.getGrayAtYxs(iY*8+3,iX*8+6,0);
-										iRet+= conv.getGrayAtYxs(iY*8+7,iX*8+7,0);
+										iRet+= conv.getGrayAtYxs(iY*8+4,iX*8+1,aRgbOff[iRgb]);
+										iRet+= conv.getGrayAtYxs(iY*8+2,iX*8+2,aRgbOff[iRgb]);
+										iRet+= conv.getGrayAtYxs(iY*8+6,iX*8+3,aRgbOff[iRgb]);
+										iRet+= conv.getGrayAtYxs(iY*8+1,iX*8+4,aRgbOff[iRgb]);
+										iRet+= conv.getGrayAtYxs(iY*8+5,iX*8+5,aRgbOff[iRgb]);
+										iRet+= conv.getGrayAtYxs(iY*8+3,iX*8+6,aRgbOff[iRgb]);
+										iRet+= conv.getGrayAtYxs(iY*8+7,iX*8+7,aRgbOff[iRgb]);
 									}
 									iRet /= (iRgb*8);
 								}
@@ -540,6 +548,7 @@ namespace img_prinerix {
 						bmpDat = bmpRet.LockBits(new Rectangle(0,0,bmpRet.Width,bmpRet.Height)
 							,System.Drawing.Imaging.ImageLockMode.ReadWrite,bmpRet.PixelFormat);
 						convBmp = new ConvYx2PosBmp(iWid,iHei,bmpDat.Stride,false);
+						convBmp.setSpinMirror(iSpinArg,isMirrorArg);
 
 						int iStride = bmpDat.Stride;
 						int iSz = iStride*bmpRet.Height;

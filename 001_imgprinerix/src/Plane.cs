@@ -940,6 +940,7 @@ namespace img_prinerix
 
                     posBmp = new ConvYx2PosBmp(iXWidth, iYHeight,
                                           bmpdt.Stride, true);
+                    posBmp.setSpinMirror(iSpinArg, isMirrorArg);
 
                     int iBmpWide = bmpdt.Stride;
                     int iBmpSiz = iBmpWide * bmp.Height;
@@ -983,6 +984,7 @@ namespace img_prinerix
 
                     posBmp = new ConvYx2PosBmp(iXWidth, iYHeight,
                                      bmpdt.Stride, true);
+                    posBmp.setSpinMirror(iSpinArg, isMirrorArg);
 
                     int iBmpWide = bmpdt.Stride;
                     int iBmpSiz = iBmpWide * bmp.Height;
@@ -1047,6 +1049,7 @@ namespace img_prinerix
 
                     posBmp = new ConvYx2PosBmp(iXWidth, iYHeight,
                                           bmpdt.Stride, false);
+                    posBmp.setSpinMirror(iSpinArg, isMirrorArg);
 
                     int iBmpWide = bmpdt.Stride;
                     int iBmpSiz = iBmpWide * bmp.Height;
