@@ -590,11 +590,13 @@ namespace img_prinerix {
                         case TypData.ui16:
                         case TypData.i32:
                         case TypData.ui32:
-                            bsVal.writeFromLong(getI64Val(i, j, m_aiOffByRgb[k]), isBigArg);
-                            break;
                         case TypData.i64:
                         case TypData.ui64:
+                            bsVal.writeFromLong(getI64Val(i, j, m_aiOffByRgb[k]), isBigArg);
+                            break;
                         case TypData.f32:
+                            bsVal.writeFromFloat(getF32Val(i, j, m_aiOffByRgb[k]));
+                            break;
                         case TypData.d64:
                             bsVal.writeFromDouble(getD64Val(i, j, m_aiOffByRgb[k]));
                             break;
@@ -653,7 +655,7 @@ namespace img_prinerix {
                 for (j = 0; j < iW; j++) {
                     for (k = 0; k < iDepPxXv; k++) {
                         dVal = getD64Val(i, j, m_aiOffByRgb[k]);
-                        dVal = getD64EncRiRs(dVal);
+                        dVal = getD64EncRiRs(dRiArg, dRsArg, getD64DecRiRs(dVal));
                         if (isSmpByPlaneArg) {
                             iAdr = iDepPx * (j + iWArg * i + k * iWArg * iHArg);
                         } else {

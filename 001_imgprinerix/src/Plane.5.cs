@@ -122,7 +122,7 @@ namespace img_prinerix {
                         }
 
                         if (TypData.i16 == pl.typData) {
-                            ai16 = pl.m_ai16Img;
+                            ai16 = (short[])pl.m_ai16Img.Clone();
                             CastConv.invMsb(ai16);
                         } else {
                             ai16 = CastConv.convArray(pl.m_aui16Img);
@@ -153,7 +153,7 @@ namespace img_prinerix {
                         ai32 = null;
 
                         if (plArg.typData == TypData.i32) {
-                            ai32 = plArg.m_ai32Img;
+                            ai32 = (int[])plArg.m_ai32Img.Clone();
                             CastConv.invMsb(ai32);
                         } else {
                             ai32 = CastConv.convArray(plArg.m_aui32Img);
