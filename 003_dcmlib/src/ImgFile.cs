@@ -238,9 +238,8 @@ namespace dcm_lib
                             if (strMsState != null) { addError(strMsState); }
                             break;
                         default:
-                            MemoryStream ms = new MemoryStream(adBuff);
-                            Bitmap bmp = new Bitmap(ms);
-                            m_plImg = new Plane(bmp);
+                            m_plImg = Plane.calcPlaneFromBstrByDotNet(bs, out strMsState);
+                            if (strMsState != null) { addError(strMsState); }
                             break;
                     }
                     if (m_plImg != null) { break; }
