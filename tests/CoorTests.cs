@@ -15,6 +15,8 @@ public class CoorTests {
 		Assert.Equal(new Size(3, 4), new Sz2d(ve2d).sz);
 		Assert.Equal(7, new Sz2d(new Size(7, 8)).iWid);
 		Assert.Equal(new Point(7, 8), new Pt2d(new Point(7, 8)).pt);
+		Assert.Equal(new PointF[] { new PointF(-1.5f, 2.7f), new PointF(4.5f, -2) },
+			Pt2d.convApt2dToAptf(new Pt2d[] { new Pt2d(-1.5, 2.7), new Pt2d(4.5, -2) }));
 
 		Coor2d co2dEmpty = new Coor2d(new double[] { 1 });
 		Assert.True(co2dEmpty.isEmpty);
@@ -65,6 +67,7 @@ public class CoorTests {
 		Assert.True(shapeLine.isOver(new Pt2d(5, 1), 2));
 		Assert.False(shapeLine.isOver(new Pt2d(5, 3), 2));
 		Assert.False(shapeLine.isOver(new Pt2d(15, 0.5), 2));
+		Assert.True(new Shape2d(Shape2d.Kind.Line, new Point(0, 0), new Point(10, 10)).isOver(new Point(6, 6), 1));
 
 		Assert.False(shapeLine.setParam(Shape2d.Kind.Line, new Point(0, 0), new Point(0, 2)));
 		Assert.Equal(2, shapeLine.dDist, 9);

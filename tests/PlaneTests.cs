@@ -57,6 +57,8 @@ public class PlaneTests {
 		Assert.Equal(4, pl32.iSmpPerPx);
 		Assert.Equal(1, pl32.getUi8Val(0, 0, pl32.aiOffbyRgb[0]));
 		Assert.Equal(3, pl32.getUi8Val(0, 0, pl32.aiOffbyRgb[2]));
+		Plane pl32Rgb = new Plane(Helper.bmpOf(1, 1, PixelFormat.Format32bppRgb, new byte[] { 10, 20, 30, 0 }));
+		Assert.Equal(30, pl32Rgb.getUi8Val(0, 0, pl32Rgb.aiOffbyRgb[0]));
 	}
 
 	[Fact]
@@ -65,6 +67,8 @@ public class PlaneTests {
 		Assert.False(pl.convToTyp(TypData.d64));
 		Assert.Equal(TypData.d64, pl.typData);
 		Assert.Equal(-3.0, pl.getD64Val(0));
+		pl.setData(42L, 0, 0, 0);
+		Assert.Equal(42, pl.getD64Val(0, 0, 0));
 
 		// 幅3(4の倍数でない)のRGB
 		byte[] aby = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 11, 12, 13, 14, 15, 16, 17, 18, 19 };
@@ -74,6 +78,7 @@ public class PlaneTests {
 		Assert.Equal(1, plMono.iSmpPerPx);
 		Assert.Equal(6, plMono.getD64Val(0, 0, 0));
 		Assert.Equal(54, plMono.getD64Val(1, 2, 0));
+		Assert.Equal(2, plRgb.convMono(new double[] { 0, 1, 0 }).getD64Val(0, 0, 0));
 		Assert.Null(plRgb.convMono(new double[] { 1 }));
 		Assert.Equal(TypData.i16, new Plane(new short[] { 1, 2, 3 }, 1, 1, 3, 1, 0).convMono(new double[] { 1, 1, 1 }).typData);
 
@@ -99,7 +104,7 @@ public class PlaneTests {
 		Assert.Equal(new byte[] { 3, 2, 1, 6, 5, 4 }, new[] { 0, 1, 2, 3, 4, 5 }.Select(i => plMirror.getUi8Val(i)));
 
 		Plane plMask = Plane.calcMask(pl, new Rectangle(1, 0, 1, 1));
-		Assert.Equal(new byte[] { 1, 0, 0, 4, 0, 0 }, new[] { 0, 1, 2, 3, 4, 5 }.Select(i => plMask.getUi8Val(i)));
+		Assert.Equal(new byte[] { 1, 0, 3, 4, 5, 6 }, new[] { 0, 1, 2, 3, 4, 5 }.Select(i => plMask.getUi8Val(i)));
 		Assert.Equal(2, pl.getUi8Val(1));
 		Assert.Throws<ArgumentNullException>(() => Plane.calcMask(null, Rectangle.Empty));
 	}
@@ -115,6 +120,8 @@ public class PlaneTests {
 		Assert.Equal(-100, pl.dValDecodeMin);
 		Assert.Equal(-60, pl.getD64ValAt(0, 1));
 		Assert.Equal(10, pl.getD64EncRiRs(-80));
+		string strErr;
+		Assert.Equal(new byte[] { 0, 85, 170, 255 }, Helper.abyPixels(Plane.calcBmpFromPlane(pl, 0, false, false, new Wlww(-70, 60), out strErr)));
 
 		Plane plOther = new Plane(new ushort[4], 2, 2, 1, 1, 0);
 		Assert.True(Plane.checkSameRiRs(new[] { pl, plOther }));

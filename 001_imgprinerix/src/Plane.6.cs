@@ -205,7 +205,7 @@ namespace img_prinerix {
           dTmp = 0;
 
           for (int k = 0; k < m_iSmpPerPx; k++) {
-            dTmp += getD64Val(iSmpPos + k);
+            dTmp += adMixArg[k] * getD64Val(iSmpPos + k);
           }
 
           plDstn.setData(dTmp, y, x, 0);
@@ -801,7 +801,7 @@ namespace img_prinerix {
           m_iSmpWid = m_iSmpPerPx * m_iPxWid;
           m_iSmpAll = m_iSmpWid * m_iPxHei;
           m_typData = TypData.ui8;
-          m_aiOffByRgb = aiOffByRgb012;
+          m_aiOffByRgb = aiOffByRgb210;
 
           int iByteToCopy = iBytePerPlane;
           byte[] aui8RgbaSrc = new byte[iByteToCopy];

@@ -271,21 +271,29 @@ namespace img_prinerix
             retPl.m_dDataMax = Double.MinValue;
             retPl.m_dDataMin = Double.MaxValue;
 
-            switch (m_typData)
-            {
-                case TypData.i8: retPl.m_bufPl = new BufPlane(retPl.m_ai8Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
-                case TypData.ui8: retPl.m_bufPl = new BufPlane(retPl.m_aui8Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
-                case TypData.i16: retPl.m_bufPl = new BufPlane(retPl.m_ai16Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
-                case TypData.ui16: retPl.m_bufPl = new BufPlane(retPl.m_aui16Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
-                case TypData.i32: retPl.m_bufPl = new BufPlane(retPl.m_ai32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
-                case TypData.ui32: retPl.m_bufPl = new BufPlane(retPl.m_aui32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
-                case TypData.i64: retPl.m_bufPl = new BufPlane(retPl.m_ai64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
-                case TypData.ui64: retPl.m_bufPl = new BufPlane(retPl.m_aui64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
-                case TypData.f32: retPl.m_bufPl = new BufPlane(retPl.m_af32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
-                case TypData.d64: retPl.m_bufPl = new BufPlane(retPl.m_ad64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, retPl.m_aiOffByRgb); break;
-            }
+            retPl.renewBufPl();
 
             return retPl;
+        }
+
+        //
+        // 今の画素配列と Rs/Ri でバッファを作り直す
+        //
+        private void renewBufPl()
+        {
+            switch (m_typData)
+            {
+                case TypData.i8: m_bufPl = new BufPlane(m_ai8Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb); break;
+                case TypData.ui8: m_bufPl = new BufPlane(m_aui8Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb); break;
+                case TypData.i16: m_bufPl = new BufPlane(m_ai16Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb); break;
+                case TypData.ui16: m_bufPl = new BufPlane(m_aui16Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb); break;
+                case TypData.i32: m_bufPl = new BufPlane(m_ai32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb); break;
+                case TypData.ui32: m_bufPl = new BufPlane(m_aui32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb); break;
+                case TypData.i64: m_bufPl = new BufPlane(m_ai64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb); break;
+                case TypData.ui64: m_bufPl = new BufPlane(m_aui64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb); break;
+                case TypData.f32: m_bufPl = new BufPlane(m_af32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb); break;
+                case TypData.d64: m_bufPl = new BufPlane(m_ad64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb); break;
+            }
         }
 
         public TypData typData { get { return m_typData; } }
@@ -311,6 +319,7 @@ namespace img_prinerix
             m_dRs = dRsArg;
             m_dRi = dRiArg;
             m_isRi0Rs1 = 0.999 < m_dRs && m_dRs < 1.001 && -0.5 < m_dRi && m_dRi < 0.5;
+            if (null != m_bufPl) { renewBufPl(); }
             return false;
         }
 
@@ -491,6 +500,7 @@ namespace img_prinerix
             if (m_typData != TypData.i64) { m_ai64Img = null; }
             if (m_typData != TypData.f32) { m_af32Img = null; }
             if (m_typData != TypData.d64) { m_ad64Img = null; }
+            if (null != m_bufPl) { renewBufPl(); }
 
             return false;
         }

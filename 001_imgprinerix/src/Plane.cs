@@ -245,9 +245,9 @@ namespace img_prinerix
 	        }
 
             Plane plRes = plArg.duplicate();
-            for (int y = rectMaskArg.Top; y <= rectMaskArg.Bottom; y++)
+            for (int y = rectMaskArg.Top; y < rectMaskArg.Bottom; y++)
 			{
-                for (int x = rectMaskArg.Left; x <= rectMaskArg.Right; x++)
+                for (int x = rectMaskArg.Left; x < rectMaskArg.Right; x++)
                 {
                     for (int smpNo = 0; smpNo < plArg.m_iSmpPerPx; smpNo++)
                     {

@@ -379,7 +379,7 @@ namespace coor {
 			int iLen = apt2dArg.Length;
 			PointF[] aptf = new PointF[iLen];
 			for (int i = 0; i < iLen; i++) {
-				aptf[i] = apt2dArg[i].pt;
+				aptf[i] = apt2dArg[i].ptf;
 			}
 			return aptf;
 		}
@@ -522,7 +522,7 @@ namespace coor {
 					double d2 = (pt2dArg - m_pt2dStart).dLen();
 					double d3 = (pt2dArg - m_pt2dEnd).dLen();
 					double d4 = (d1 + d2 + d3) / 2;
-					double d5 = Math.Sqrt(d4 * (d4 - d1) * (d4 - d2) * (d4 - d3));
+					double d5 = Math.Sqrt(Math.Max(0, d4 * (d4 - d1) * (d4 - d2) * (d4 - d3)));
 
 					if (d5 * 2 <= d1 * dDistArg && d2 < d1 + dDistArg &&
 						d3 < d1 + dDistArg) return true;
