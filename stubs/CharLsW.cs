@@ -26,6 +26,7 @@ namespace CharLsW64 {
 		[DllImport(DLL, CallingConvention = CallingConvention.Cdecl)] static extern int charls_jpegls_decoder_set_source_buffer(IntPtr dec, IntPtr src, UIntPtr size);
 		[DllImport(DLL, CallingConvention = CallingConvention.Cdecl)] static extern int charls_jpegls_decoder_read_header(IntPtr dec);
 		[DllImport(DLL, CallingConvention = CallingConvention.Cdecl)] static extern int charls_jpegls_decoder_get_frame_info(IntPtr dec, out FrameInfo frameInfo);
+		[DllImport(DLL, CallingConvention = CallingConvention.Cdecl)] static extern int charls_jpegls_decoder_get_interleave_mode(IntPtr dec, out int mode);
 		[DllImport(DLL, CallingConvention = CallingConvention.Cdecl)] static extern int charls_jpegls_decoder_get_destination_size(IntPtr dec, uint stride, out UIntPtr size);
 		[DllImport(DLL, CallingConvention = CallingConvention.Cdecl)] static extern int charls_jpegls_decoder_decode_to_buffer(IntPtr dec, IntPtr dst, UIntPtr size, uint stride);
 		[DllImport(DLL, CallingConvention = CallingConvention.Cdecl)] static extern IntPtr charls_jpegls_encoder_create();
@@ -96,7 +97,16 @@ namespace CharLsW64 {
 				}
 				GCHandle ghDst = GCHandle.Alloc(ar, GCHandleType.Pinned);
 				try {
-					return 0 != charls_jpegls_decoder_decode_to_buffer(dec, ghDst.AddrOfPinnedObject(), size, 0);
+					int iMode;
+					if (0 != charls_jpegls_decoder_decode_to_buffer(dec, ghDst.AddrOfPinnedObject(), size, 0)
+						|| 0 != charls_jpegls_decoder_get_interleave_mode(dec, out iMode)) return true;
+					if (0 == iMode && 1 < iComponents) {
+						// 面ごと(ILV none)に出たサンプルを画素ごとに並べ替える
+						Array arPl = (Array)ar.Clone();
+						int iPx = iWidth * iHeight;
+						for (int i = 0; i < ar.Length; i++) Array.Copy(arPl, (i % iComponents) * iPx + i / iComponents, ar, i, 1);
+					}
+					return false;
 				} finally {
 					ghDst.Free();
 				}
