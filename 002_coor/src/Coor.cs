@@ -129,10 +129,12 @@ namespace coor {
 			if (ad1Arg.Length < 1) return D_ERROR;
 			if (ad2Arg == null) return D_ERROR;
 			if (ad2Arg.Length < 1) return D_ERROR;
+			if (ad1Arg.Length != ad2Arg.Length) return D_ERROR;
 
 			double d1 = calcDInPro(ad1Arg, ad2Arg);
 			double d2 = calcDLen(ad1Arg);
 			double d3 = calcDLen(ad2Arg);
+			if (d2 == 0 || d3 == 0) return D_ERROR;
 			return d1 / (d2 * d3);
 		}
 	}/* end of public class Coor */

@@ -219,7 +219,7 @@ namespace coor {
 		// 計算失敗時はtrueが返る
 		private bool calcSpline() {
 			if (m_adX == null || m_adY == null) return true;
-			if (m_adX.Length != m_adY.Length) return true;
+			if (m_adX.Length != m_adY.Length || m_adX.Length < 1) return true;
 
 			int i;
 			int iEnd = m_adX.Length;
