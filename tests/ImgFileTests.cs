@@ -49,5 +49,14 @@ public class ImgFileTests {
 		Assert.Contains(strMissing, img.strError);
 		Assert.Null(img.plImg);
 		Assert.True(new ImgFile(new ImgParam()).loadFile(Path.Combine(strDir, "a.png") + "x") );
+
+		// 10バイトに満たないファイルは失敗を返す
+		foreach (byte[] aby in new[] { new byte[0], new byte[] { 0xFF, 0xD8, 0xFF } }) {
+			string strPath = Path.Combine(strDir, "short.jpg");
+			File.WriteAllBytes(strPath, aby);
+			img = new ImgFile(new ImgParam());
+			Assert.True(img.loadFile(strPath));
+			Assert.NotNull(img.strError);
+		}
 	}
 }

@@ -155,6 +155,7 @@ namespace dcm_lib
                 }
                 catch (Exception ex)
                 {
+                    fs.Dispose();
                     addError(dcmFile_str.loadFile_FileReadError + "\n" +
                         string.Format(dcmFile_str._FILE, strFileArg) + "\n" +
                         string.Format(dcmFile_str._EX_MSG, ex.Message) + "\n" +
@@ -173,7 +174,7 @@ namespace dcm_lib
             string strMsState = null;
 
             Plane.DecImg[] ady = null;
-            if (0xff == adBuff[0] && 0xd8 == adBuff[1] && 0xff == adBuff[2])
+            if (10 <= adBuff.Length && 0xff == adBuff[0] && 0xd8 == adBuff[1] && 0xff == adBuff[2])
             {
                 if (0xe0 == adBuff[3] &&
                     0x4a == adBuff[6] && 0x46 == adBuff[7] && 0x49 == adBuff[8] && 0x46 == adBuff[9])
