@@ -83,6 +83,11 @@ public class CodecTests {
 		Assert.Equal(3, plRgb.iSmpPerPx);
 		Assert.Equal(plBgr.getUi8Val(1, 2, 2), plRgb.getUi8Val(1, 2, 0));
 		Assert.Equal(TypData.i8, Plane.calcPlaneFromBstrImgByCharLs(bsOf(Plane.calcAbyFromPlaneByCharLs(plBgr, 0, out strErr)), Plane.Bool3.true_, 1, 0, out strErr).typData);
+
+		// 2サンプルの画素は1つめのサンプルを符号化する
+		Plane pl2 = new Plane(new ushort[] { 100, 7, 200, 7, 300, 7, 400, 7 }, 2, 2, 2, 1, 0);
+		Plane pl2Dec = Plane.calcPlaneFromBstrImgByCharLs(bsOf(Plane.calcAbyFromPlaneByCharLs(pl2, 0, out strErr)), Plane.Bool3.false_, 1, 0, out strErr);
+		Assert.Equal(new ushort[] { 100, 200, 300, 400 }, aui16Of(pl2Dec));
 	}
 
 	[Fact]
@@ -129,6 +134,20 @@ public class CodecTests {
 		Assert.Equal(new Size(5, 8), plJpg.szImg);
 		Assert.InRange(plJpg.getUi8Val(7, 4, plJpg.aiOffbyRgb[0]), 190, 210);
 		Assert.InRange(plJpg.getUi8Val(7, 4, plJpg.aiOffbyRgb[1]), 30, 50);
+		// 緑が先頭(G,R,B)の並びでも色は変わらない
+		Plane plGrb = new Plane(Enumerable.Range(0, 8 * 5 * 3).Select(i => (byte)(i % 3 == 1 ? 200 : 40)).ToArray(), 8, 5, 3, 1, 0, new[] { 1, 0, 2 });
+		plJpg = Plane.calcPlaneFromBstrByFreeImage(Plane.calcBstrFromPl(plGrb, Plane.TypeImg.jpgEx, out strErr), false, 1, 0, out strErr);
+		Assert.InRange(plJpg.getUi8Val(7, 4, plJpg.aiOffbyRgb[0]), 190, 210);
+		Assert.InRange(plJpg.getUi8Val(7, 4, plJpg.aiOffbyRgb[1]), 30, 50);
+
+		// 16bitのRGBはFreeImageのRGB16(赤，緑，青の順)に入る
+		ushort[] aui16Rgb = Enumerable.Range(0, 32 * 32 * 3).Select(i => (ushort)(new[] { 60000, 30000, 1000 }[i % 3])).ToArray();
+		bString bsRgb16 = Plane.calcBstrFromPl(new Plane(aui16Rgb, 32, 32, 3, 1, 0), Plane.TypeImg.jp2kLess, out strErr);
+		using (FreeImageAPI64.FreeImageBitmap fiBmp = new FreeImageAPI64.FreeImageBitmap(new MemoryStream(bsRgb16.abyData))) {
+			short[] ai16 = new short[3];
+			System.Runtime.InteropServices.Marshal.Copy(fiBmp.GetScanlinePointer(0), ai16, 0, 3);
+			Assert.Equal(new ushort[] { 60000, 30000, 1000 }, ai16.Select(v => (ushort)v));
+		}
 
 		// 符号付きの画像は符号化しても元のまま
 		Plane plI16 = new Plane(new short[] { -100, 0, 100, 200 }, 2, 2, 1, 1, 0);

@@ -91,6 +91,12 @@ public class PlaneTests {
 			}
 		}
 		Assert.Null(plMono.convRgb(Plane.aiOffByRgb210));
+
+		// BufPlaneから作ったPlaneはその型で変換できる
+		Plane plBuf = new Plane(new BufPlane(new short[] { 1, 2, 3, -4, 5, 6 }, 1, 2, 3, 1, 0, Plane.aiOffByRgb012));
+		Assert.Equal(TypData.i16, plBuf.typData);
+		Assert.Equal(-4, plBuf.convMono(new double[] { 1, 0, 0 }).getD64Val(0, 1, 0));
+		Assert.Equal(3, plBuf.convRgb(Plane.aiOffByRgb210).getD64Val(0, 0, 0));
 	}
 
 	[Fact]
@@ -119,6 +125,8 @@ public class PlaneTests {
 		Assert.Equal(-40, pl.dValDecodeMax);
 		Assert.Equal(-100, pl.dValDecodeMin);
 		Assert.Equal(-60, pl.getD64ValAt(0, 1));
+		Assert.Equal(1.5, new Plane(new float[] { 1.5f }, 1, 1, 1, 1, 0).getD64ValAt(0, 0));
+		Assert.Equal(7 / 3.0, new Plane(new byte[] { 1, 2, 4 }, 1, 1, 3, 1, 0).getD64ValAt(0, 0), 10);
 		Assert.Equal(10, pl.getD64EncRiRs(-80));
 		string strErr;
 		Assert.Equal(new byte[] { 0, 85, 170, 255 }, Helper.abyPixels(Plane.calcBmpFromPlane(pl, 0, false, false, new Wlww(-70, 60), out strErr)));
@@ -154,6 +162,9 @@ public class PlaneTests {
 		Plane plAve = Plane.calcCubeAve(new[] { pl, pl2 }, 0, 0);
 		Assert.Equal(56, plAve.getI64Val(4));
 		Assert.Null(Plane.calcCubeAve(new Plane[0], 1, 1));
+		// 配列の途中のnullは飛ばす
+		Assert.Equal(6, Plane.calcCubeAve(new[] { pl, null, pl }, 0, 0).getI64Val(5));
+		Assert.Equal(9, Plane.calcCubeDilate(new[] { pl, null }, 1, 1).getI64Val(4));
 
 		Assert.Equal(new short[] { -1, -1, -1, -1, 17, -1, -1, -1, -1 }, aValOf(Plane.calcCubeSharp(plImpulse(), new[] { plImpulse() }, 1, 1, 1.0)));
 		Assert.Equal(new short[] { 0, 0, 0, 0, 11, 0, 0, 0, 0 }, aValOf(Plane.calcPlaneSharp2(plImpulse(), 1.0)));

@@ -39,6 +39,16 @@ public class RenderTests {
 		bmp = Plane.calcBmpFromPlane(plGray(), 0, false, false, wlww8, clut512, null, out strErr);
 		Assert.Equal(PixelFormat.Format24bppRgb, bmp.PixelFormat);
 		Assert.Equal(clut512.aCol[(int)Math.Round(140 * 511 / 255.0)].ToArgb(), bmp.GetPixel(4, 2).ToArgb());
+		// 反転は濃度全体を反転してからパレットを引く
+		bmp = Plane.calcBmpFromPlane(plGray(), 0, false, true, wlww8, clut512, null, out strErr);
+		Assert.Equal(clut512.aCol[(int)Math.Round(115 * 511 / 255.0)].ToArgb(), bmp.GetPixel(4, 2).ToArgb());
+		bmp = Plane.calcBmpFromPlanePart(plGray(), new Rectangle(4, 2, 1, 1), 0, false, true, wlww8, clut512, null, out strErr);
+		Assert.Equal(clut512.aCol[(int)Math.Round(115 * 511 / 255.0)].ToArgb(), bmp.GetPixel(0, 0).ToArgb());
+
+		// RGBを256色のパレットで描くときはどの画素も同じチャネル(R)から
+		Clut clutRev = new Clut(aColRev);
+		Assert.Equal(Enumerable.Range(0, 15).Select(i => (byte)(15 * i)), Helper.abyPixels(Plane.calcBmpFromPlane(plRgb(), 0, false, false, wlww8, clutRev, null, out strErr)));
+		Assert.Equal(new byte[] { 0, 15, 30 }, Helper.abyPixels(Plane.calcBmpFromPlanePart(plRgb(), new Rectangle(0, 0, 3, 1), 0, false, false, wlww8, clutRev, null, out strErr)));
 
 		bmp = Plane.calcBmpFromPlane(plRgb(), 0, false, false, wlww8, out strErr);
 		Assert.Equal(Color.FromArgb(15, 20, 25).ToArgb(), bmp.GetPixel(1, 0).ToArgb());
@@ -100,6 +110,16 @@ public class RenderTests {
 		Assert.Equal(colExpect, Plane.calcBmpFromPlane4(plRgb, 0, false, false, wlww8, clut512, null, out strErr).GetPixel(0, 0));
 		Assert.Equal(colExpect, Plane.calcBmpFromPlane16(plRgb, 0, false, false, wlww8, clut512, null, out strErr).GetPixel(0, 0));
 		Assert.Equal(colExpect, Plane.calcBmpFromPlane64(plRgb, 0, false, false, wlww8, clut512, null, out strErr).GetPixel(0, 0));
+		// 反転も濃度全体で，256色のパレットではどの画素も同じチャネルの組み合わせ
+		Color colInv = clut512.aCol[(int)Math.Round(195 * 511 / 255.0)];
+		Assert.Equal(colInv, Plane.calcBmpFromPlane4(plRgb, 0, false, true, wlww8, clut512, null, out strErr).GetPixel(0, 0));
+		Assert.Equal(colInv, Plane.calcBmpFromPlane16(plRgb, 0, false, true, wlww8, clut512, null, out strErr).GetPixel(0, 0));
+		Assert.Equal(colInv, Plane.calcBmpFromPlane64(plRgb, 0, false, true, wlww8, clut512, null, out strErr).GetPixel(0, 0));
+		Clut clut256 = new Clut(Enumerable.Range(0, 256).Select(i => Color.FromArgb(i, i, 0)).ToArray());
+		Assert.Single(Helper.abyPixels(Plane.calcBmpFromPlane4(plRgb, 0, false, false, wlww8, clut256, null, out strErr)).Distinct());
+		Assert.Single(Helper.abyPixels(Plane.calcBmpFromPlane16(plRgb, 0, false, false, wlww8, clut256, null, out strErr)).Distinct());
+		Plane plRgbWide = new Plane(Enumerable.Range(0, 3 * 8 * 24).Select(i => (byte)(30 * (1 + i % 3))).ToArray(), 8, 24, 3, 1, 0);
+		Assert.Single(Helper.abyPixels(Plane.calcBmpFromPlane64(plRgbWide, 0, false, false, wlww8, clut256, null, out strErr)).Distinct());
 	}
 
 	[Fact]

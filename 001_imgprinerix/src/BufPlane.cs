@@ -216,7 +216,7 @@ namespace img_prinerix
             this.m_dRi = dRiArg;
             this.m_aiOffByRgb = aiOffByRgbArg;
             this.m_dDataMax = double.MinValue;
-            this.m_dDataMax = double.MaxValue;
+            this.m_dDataMin = double.MaxValue;
         }
 
         public BufPlane(

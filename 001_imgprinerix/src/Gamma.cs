@@ -57,7 +57,7 @@ public class Gamma {
 			using (FileStream fs = new FileStream(strPathIcoArg, FileMode.Create)) {
 				using (Graphics g = Graphics.FromImage(bmp)) g.Clear(Color.White);
 				for (int x = 0; x < 32; x++) bmp.SetPixel(x, 31 - ai[x * 65535 / 31], Color.Black);
-				Icon.FromHandle(bmp.GetHicon()).Save(fs);
+				using (Icon ico = Icon.FromHandle(bmp.GetHicon())) ico.Save(fs);
 			}
 			return false;
 		} catch (Exception) {

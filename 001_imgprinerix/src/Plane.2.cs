@@ -52,8 +52,8 @@ namespace img_prinerix {
 				Color col;
 				int[] aiGamma = aiGammaArg;
 
+				Bitmap bmpRet = null;
 				try {
-					Bitmap bmpRet;
 					System.Drawing.Imaging.BitmapData bmpDat;
 					IntPtr pScan0;
 
@@ -109,7 +109,7 @@ namespace img_prinerix {
 
 						if ( plArg.m_iSmpPerPx<3 ) { iRgbLoop = plArg.m_iSmpPerPx; }
 
-						iAbsOr = ((isInvArg)?( aColPalArg.Length-1 ) : ( 0 ));
+						iAbsOr = ((isInvArg)?( 65535 ) : ( 0 ));
 
 						for ( iY=0 ; iY<iHei ; ++iY ) {
 							for ( iX=0 ; iX<iWid ; ++iX ) {
@@ -142,7 +142,7 @@ namespace img_prinerix {
 						bmpRet = new Bitmap((iSpinArg%2==0)?iWid:iHei,(iSpinArg%2==0)?iHei:iWid
 							,System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
 						System.Drawing.Imaging.ColorPalette pal = bmpRet.Palette;
-						Array.Copy(aColPalArg,pal.Entries,256);
+						Array.Copy(aColPalArg,pal.Entries,aColPalArg.Length);
 						bmpRet.Palette = pal;
 
 						bmpDat = bmpRet.LockBits(new Rectangle(0,0,bmpRet.Width,bmpRet.Height)
@@ -163,6 +163,7 @@ namespace img_prinerix {
 						for ( iY=0 ; iY<iHei ; ++iY ) {
 							for ( iX=0 ; iX<iWid ; ++iX ) {
 								iPos = convBmp.getIPosAtYx(iY,iX);
+								iCntRgb = 0;	// 画素ごとに同じチャネルの組み合わせ
 
 								iRet = conv.getGrayAtYxs(iY*2,iX*2,aRgbOff[iCntRgb++%3]);
 								iRet+= conv.getGrayAtYxs(iY*2+1,iX*2+1,aRgbOff[iCntRgb++%3]);
@@ -178,6 +179,7 @@ namespace img_prinerix {
 					bmpRet.UnlockBits(bmpDat);
 					return bmpRet;
 				} catch ( Exception ex ) {
+					if ( bmpRet!=null ) { bmpRet.Dispose(); }
 					strErrOut = ""+Plane_str.calcBmpFromPlane_Error+"\n"+string.Format(Plane_str._EX_MSG,ex.Message)+"\n"+ex.StackTrace+"\n";
 				}
 				return null;
@@ -230,8 +232,8 @@ namespace img_prinerix {
 				Color col;
 				int[] aiGamma = aiGammaArg;
 
+				Bitmap bmpRet = null;
 				try {
-					Bitmap bmpRet;
 					System.Drawing.Imaging.BitmapData bmpDat;
 					IntPtr pScan0;
 
@@ -289,7 +291,7 @@ namespace img_prinerix {
 
 						if ( plArg.m_iSmpPerPx<3 ) { iRgbLoop = plArg.m_iSmpPerPx; }
 
-						iAbsOr = ((isInvArg)?( aColPalArg.Length-1 ) : ( 0 ));
+						iAbsOr = ((isInvArg)?( 65535 ) : ( 0 ));
 
 						for ( iY=0 ; iY<iHei ; ++iY ) {
 							for ( iX=0 ; iX<iWid ; ++iX ) {
@@ -326,7 +328,7 @@ namespace img_prinerix {
 						bmpRet = new Bitmap((iSpinArg%2==0)?iWid:iHei,(iSpinArg%2==0)?iHei:iWid
 							,System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
 						System.Drawing.Imaging.ColorPalette pal = bmpRet.Palette;
-						Array.Copy(aColPalArg,pal.Entries,256);
+						Array.Copy(aColPalArg,pal.Entries,aColPalArg.Length);
 						bmpRet.Palette = pal;
 
 						bmpDat = bmpRet.LockBits(new Rectangle(0,0,bmpRet.Width,bmpRet.Height)
@@ -347,6 +349,7 @@ namespace img_prinerix {
 						for ( iY=0 ; iY<iHei ; ++iY ) {
 							for ( iX=0 ; iX<iWid ; ++iX ) {
 								iPos = convBmp.getIPosAtYx(iY,iX);
+								iCntRgb = 0;	// 画素ごとに同じチャネルの組み合わせ
 
 								iRet = conv.getGrayAtYxs(iY*4,iX*4,aRgbOff[iCntRgb++%3]);
 								iRet+= conv.getGrayAtYxs(iY*4+2,iX*4+1,aRgbOff[iCntRgb++%3]);
@@ -364,6 +367,7 @@ namespace img_prinerix {
 					bmpRet.UnlockBits(bmpDat);
 					return bmpRet;
 				} catch ( Exception ex ) {
+					if ( bmpRet!=null ) { bmpRet.Dispose(); }
 					strErrOut = ""+Plane_str.calcBmpFromPlane_Error+"\n"+string.Format(Plane_str._EX_MSG,ex.Message)+"\n"+ex.StackTrace+"\n";
 				}
 				return null;
@@ -434,8 +438,8 @@ namespace img_prinerix {
 				Color col;
 				int[] aiGamma = aiGammaArg;
 
+				Bitmap bmpRet = null;
 				try {
-					Bitmap bmpRet;
 					System.Drawing.Imaging.BitmapData bmpDat;
 					IntPtr pScan0;
 
@@ -497,7 +501,7 @@ namespace img_prinerix {
 
 						if ( plArg.m_iSmpPerPx<3 ) { iRgbLoop = plArg.m_iSmpPerPx; }
 
-						iAbsOr = ((isInvArg)?( aColPalArg.Length-1 ) : ( 0 ));
+						iAbsOr = ((isInvArg)?( 65535 ) : ( 0 ));
 
 						for ( iY=0 ; iY<iHei ; ++iY ) {
 							for ( iX=0 ; iX<iWid ; ++iX ) {
@@ -542,7 +546,7 @@ namespace img_prinerix {
 						bmpRet = new Bitmap((iSpinArg%2==0)?iWid:iHei,(iSpinArg%2==0)?iHei:iWid
 							,System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
 						System.Drawing.Imaging.ColorPalette pal = bmpRet.Palette;
-						Array.Copy(aColPalArg,pal.Entries,256);
+						Array.Copy(aColPalArg,pal.Entries,aColPalArg.Length);
 						bmpRet.Palette = pal;
 
 						bmpDat = bmpRet.LockBits(new Rectangle(0,0,bmpRet.Width,bmpRet.Height)
@@ -563,6 +567,7 @@ namespace img_prinerix {
 						for ( iY=0 ; iY<iHei ; ++iY ) {
 							for ( iX=0 ; iX<iWid ; ++iX ) {
 								iPos = convBmp.getIPosAtYx(iY,iX);
+								iCntRgb = 0;	// 画素ごとに同じチャネルの組み合わせ
 
 								iRet = conv.getGrayAtYxs(iY*8,iX*8,aRgbOff[iCntRgb++%3]);
 								iRet+= conv.getGrayAtYxs(iY*8+4,iX*8+1,aRgbOff[iCntRgb++%3]);
@@ -584,6 +589,7 @@ namespace img_prinerix {
 					bmpRet.UnlockBits(bmpDat);
 					return bmpRet;
 				} catch ( Exception ex ) {
+					if ( bmpRet!=null ) { bmpRet.Dispose(); }
 					strErrOut = ""+Plane_str.calcBmpFromPlane_Error+"\n"+string.Format(Plane_str._EX_MSG,ex.Message)+"\n"+ex.StackTrace+"\n";
 				}
 				return null;

@@ -44,7 +44,7 @@ namespace img_prinerix {
             if (plArg == null) {
                 return null; // ロジックエラー
             }
-            Bitmap bmpRet;  // 戻り値
+            Bitmap bmpRet = null;  // 戻り値
             int iL = rectOrgArg.X;
             int iR = rectOrgArg.X + rectOrgArg.Width;
             int iT = rectOrgArg.Y;
@@ -217,7 +217,7 @@ namespace img_prinerix {
                     if (plArg.m_iSmpPerPx < 3) {
                         iDif = plArg.m_iSmpPerPx;
                     }
-                    iMax8bit = isInvArg ? aColPalArg.Length - 1 : 0;
+                    iMax8bit = isInvArg ? 0xffff : 0;
                     iWwLow = (long)(dWwLow * iDif);
                     iWwHi = (long)(dWwHi * iDif);
                     iRatio256 = (long)(dRatio256 / iDif);
@@ -341,7 +341,7 @@ namespace img_prinerix {
                                     PixelFormat.Format8bppIndexed);
                     // パレットの初期設定
                     ColorPalette colPalette = (ColorPalette)bmpRet.Palette;
-                    Array.Copy(aColPalArg, colPalette.Entries, 256);
+                    Array.Copy(aColPalArg, colPalette.Entries, aColPalArg.Length);
                     bmpRet.Palette = colPalette;
                     // ******** 処理用バイト配列作成 ********
                     // ビットマップ読み込み
@@ -383,6 +383,7 @@ namespace img_prinerix {
                                 lI = (y - iT) * iStride + (x - iL);
                                 break;
                             }
+                            iMlpRgb = 0;	// 画素ごとに同じチャネルから
                             if (x < 0 || plArg.iPxWid <= x || y < 0 || plArg.iPxHei <= y) {
                                 t64Out = 0;
                             } else if (isReal) {
@@ -461,6 +462,7 @@ namespace img_prinerix {
                 bmpRet.UnlockBits(bdBmp);
             } catch (Exception ex) {
                 strErrOut = Plane_str.calcBmpFromPlanePart_Error + "\n" + string.Format(Plane_str._EX_MSG, ex.Message) + "\n" + ex.StackTrace + "\n";
+                if (bmpRet != null) bmpRet.Dispose();
                 bmpRet = null;
             }
             return bmpRet;
@@ -740,7 +742,7 @@ namespace img_prinerix {
                         bRet[iR] = bWk;
                         iR++;
                         if (bRet.Length <= iR) {
-                            break;
+                            return bRet;
                         }
                         iRleMod--;
                         continue;

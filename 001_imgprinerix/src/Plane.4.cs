@@ -39,6 +39,7 @@ namespace img_prinerix
                 return null;
             }
 
+            FreeImageAPI32.FreeImageBitmap filocBmp = null;
             try
             {
                 if (!(FreeImageAPI32.FreeImage.IsAvailable()))
@@ -51,7 +52,7 @@ namespace img_prinerix
                     bstrArg.abyData,
                     (int)bstrArg.lStart,
                     (int)bstrArg.lLen);
-                FreeImageAPI32.FreeImageBitmap filocBmp = new FreeImageAPI32.FreeImageBitmap(fsLoc);
+                filocBmp = new FreeImageAPI32.FreeImageBitmap(fsLoc);
 
                 int iPxWidTmp = filocBmp.Width;
                 int iPxHeiTmp = filocBmp.Height;
@@ -352,6 +353,10 @@ namespace img_prinerix
                     + ex.StackTrace + "\n";
                 return null;
             }
+            finally
+            {
+                if (null != filocBmp) { filocBmp.Dispose(); }
+            }
 
             return null;
         }
@@ -381,6 +386,7 @@ namespace img_prinerix
                 return null;
             }
 
+            FreeImageAPI64.FreeImageBitmap filocBmp = null;
             try
             {
                 if (!(FreeImageAPI64.FreeImage.IsAvailable()))
@@ -393,7 +399,7 @@ namespace img_prinerix
                     bstrArg.abyData,
                     (int)bstrArg.lStart,
                     (int)bstrArg.lLen);
-                FreeImageAPI64.FreeImageBitmap filocBmp = new FreeImageAPI64.FreeImageBitmap(fsLoc);
+                filocBmp = new FreeImageAPI64.FreeImageBitmap(fsLoc);
 
                 int iPxWidTmp = filocBmp.Width;
                 int iPxHeiTmp = filocBmp.Height;
@@ -694,6 +700,10 @@ namespace img_prinerix
                     + ex.StackTrace + "\n";
                 return null;
             }
+            finally
+            {
+                if (null != filocBmp) { filocBmp.Dispose(); }
+            }
 
             return null;
         }
@@ -821,6 +831,7 @@ namespace img_prinerix
                     FreeImageAPI32.FREE_IMAGE_SAVE_FLAGS.JPEG_QUALITYGOOD,
                     out strErrOut);
             }
+            if (null != filocBmp) { filocBmp.Dispose(); }
 
             if (null == bstrLoc)
             {
@@ -886,6 +897,7 @@ namespace img_prinerix
                     FreeImageAPI64.FREE_IMAGE_SAVE_FLAGS.JPEG_QUALITYGOOD,
                     out strErrOut);
             }
+            if (null != filocBmp) { filocBmp.Dispose(); }
 
             if (null == bstrLoc)
             {
@@ -974,9 +986,9 @@ namespace img_prinerix
                         else if (3 <= plArg.m_iSmpPerPx)
                         {
                             if ((3 != plArg.m_iSmpPerPx)
-                            || (2 == plArg.aiOffbyRgb[0])
-                            || (1 == plArg.aiOffbyRgb[1])
-                            || (0 == plArg.aiOffbyRgb[2]))
+                            || (2 != plArg.aiOffbyRgb[0])
+                            || (1 != plArg.aiOffbyRgb[1])
+                            || (0 != plArg.aiOffbyRgb[2]))
                             {
                                 plLoc = plArg.convRgb(aiOffByRgb210);
                             }
@@ -1048,11 +1060,11 @@ namespace img_prinerix
                         else if (3 <= plArg.m_iSmpPerPx)
                         {
                             if ((3 != plArg.m_iSmpPerPx)
-                            || (2 == plArg.aiOffbyRgb[0])
-                            || (1 == plArg.aiOffbyRgb[1])
-                            || (0 == plArg.aiOffbyRgb[2]))
+                            || (0 != plArg.aiOffbyRgb[0])
+                            || (1 != plArg.aiOffbyRgb[1])
+                            || (2 != plArg.aiOffbyRgb[2]))
                             {
-                                plLoc = plArg.convRgb(aiOffByRgb210);
+                                plLoc = plArg.convRgb(aiOffByRgb012);
                             }
                             else
                             {

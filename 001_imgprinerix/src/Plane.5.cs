@@ -64,7 +64,7 @@ namespace img_prinerix {
                             ad64 = new double[2] { 1.0, 0.0 };
                             pl = plArg.convMono(ad64);
                         } else if (3 <= plArg.m_iSmpPerPx) {
-                            if (3 != plArg.m_iSmpPerPx || plArg.aiOffbyRgb[0] == 2 || plArg.aiOffbyRgb[1] == 1 || plArg.aiOffbyRgb[2] == 0) {
+                            if (3 != plArg.m_iSmpPerPx || plArg.aiOffbyRgb[0] != 2 || plArg.aiOffbyRgb[1] != 1 || plArg.aiOffbyRgb[2] != 0) {
                                 pl = plArg.convRgb(aiOffByRgb210);
                             } else {
                                 pl = plArg;
@@ -114,8 +114,8 @@ namespace img_prinerix {
                             ad64 = new double[2] { 1.0, 0.0 };
                             pl = plArg.convMono(ad64);
                         } else if (3 <= plArg.m_iSmpPerPx) {
-                            if (3 != plArg.m_iSmpPerPx || plArg.aiOffbyRgb[0] == 2 || plArg.aiOffbyRgb[1] == 1 || plArg.aiOffbyRgb[2] == 0) {
-                                pl = plArg.convRgb(aiOffByRgb210);
+                            if (3 != plArg.m_iSmpPerPx || plArg.aiOffbyRgb[0] != 0 || plArg.aiOffbyRgb[1] != 1 || plArg.aiOffbyRgb[2] != 2) {
+                                pl = plArg.convRgb(aiOffByRgb012);
                             } else {
                                 pl = plArg;
                             }
@@ -490,6 +490,8 @@ namespace img_prinerix {
                 return null;
             } else if (1 == plArg.m_iSmpPerPx) {
                 pl = plArg;
+            } else if (2 == plArg.m_iSmpPerPx) {
+                pl = plArg.convMono(new double[2] { 1.0, 0.0 });
             } else if (3 <= plArg.m_iSmpPerPx) {
                 if (3 != plArg.m_iSmpPerPx || plArg.aiOffbyRgb[0] != 0 || plArg.aiOffbyRgb[1] != 1 || plArg.aiOffbyRgb[2] != 2) {
                     pl = plArg.convRgb(aiOffByRgb012);
@@ -570,6 +572,8 @@ namespace img_prinerix {
                 return null;
             } else if (1 == plArg.m_iSmpPerPx) {
                 pl = plArg;
+            } else if (2 == plArg.m_iSmpPerPx) {
+                pl = plArg.convMono(new double[2] { 1.0, 0.0 });
             } else if (3 <= plArg.m_iSmpPerPx) {
                 if (3 != plArg.m_iSmpPerPx || plArg.aiOffbyRgb[0] != 0 || plArg.aiOffbyRgb[1] != 1 || plArg.aiOffbyRgb[2] != 2) {
                     pl = plArg.convRgb(aiOffByRgb012);

@@ -387,6 +387,7 @@ namespace img_prinerix {
       }
 
       m_bufPl = bufPlArg;
+      m_typData = m_bufPl.typData;
 
       switch (m_bufPl.typData) {
       case TypData.i8: m_ai8Img = m_bufPl.ai8Img; break;
@@ -696,7 +697,6 @@ namespace img_prinerix {
 
             for (int x = 0; x < m_iPxWid; x++) {
               iPxSrcVal = ais16Src[iOfstSrc + x];
-              iPxSrcVal = iPxSrcVal >> 1;
               m_aui8Img[iOfstImg + 3 * x + 2] = (byte)((iPxSrcVal & 0x1F));		///---	B
               iPxSrcVal = iPxSrcVal >> 5;
               m_aui8Img[iOfstImg + 3 * x + 1] = (byte)((iPxSrcVal & 0x1F));		///---	G
@@ -903,7 +903,7 @@ namespace img_prinerix {
           m_iSmpWid = m_iSmpPerPx * m_iPxWid;
           m_iSmpAll = m_iSmpWid * m_iPxHei;
           m_typData = TypData.ui16;
-          m_aiOffByRgb = aiOffByRgb012;
+          m_aiOffByRgb = aiOffByRgb210;
 
           int iByteToCopy = iBytePerPlane;
 

@@ -241,7 +241,7 @@ public double getD64ValAt(int iXArg, int iYArg) {
 	if (1 < iLen) {
 		dRet /= iLen;
 	}
-	double dRet1 = (int)getD64DecRiRs(dRet);
+	double dRet1 = getD64DecRiRs(dRet);
 	return dRet1;
 }
 

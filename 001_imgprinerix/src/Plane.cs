@@ -339,11 +339,9 @@ namespace img_prinerix
                             drate = (0.03 + drate) / (0.1 + drate);
                         }
                         dAve = 0;
-                        int iTemp;
                         foreach (double iData in lsValue)
                         {
-                            iTemp = (int)iData;
-                            dAve += iTemp;
+                            dAve += iData;
                         }
                         dAve = dAve / lsValue.Count;
 
@@ -380,11 +378,13 @@ namespace img_prinerix
             double[] aDRi = new double[aplArg.Length];
             for (int iNo = 0; iNo < aplArg.Length; iNo++)
             {
+                if (aplArg[iNo] == null) continue;
                 aDRi[iNo] = aplArg[iNo].dRI;
             }
             double[] aDRs = new double[aplArg.Length];
             for (int iNo = 0; iNo < aplArg.Length; iNo++)
             {
+                if (aplArg[iNo] == null) continue;
                 aDRs[iNo] = aplArg[iNo].dRS;
             }
 
@@ -476,11 +476,13 @@ namespace img_prinerix
             double[] aDRi = new double[aplArg.Length];
             for (int iNo = 0; iNo < aplArg.Length; iNo++)
             {
+                if (aplArg[iNo] == null) continue;
                 aDRi[iNo] = aplArg[iNo].dRI;
             }
             double[] aDRs = new double[aplArg.Length];
             for (int iNo = 0; iNo < aplArg.Length; iNo++)
             {
+                if (aplArg[iNo] == null) continue;
                 aDRs[iNo] = aplArg[iNo].dRS;
             }
                 
@@ -583,11 +585,13 @@ namespace img_prinerix
             double[] aDRi = new double[aplArg.Length];
             for (int iNo = 0; iNo < aplArg.Length; iNo++)
             {
+                if (aplArg[iNo] == null) continue;
                 aDRi[iNo] = aplArg[iNo].dRI;
             }
             double[] aDRs = new double[aplArg.Length];
             for (int iNo = 0; iNo < aplArg.Length; iNo++)
             {
+                if (aplArg[iNo] == null) continue;
                 aDRs[iNo] = aplArg[iNo].dRS;
             }
 
@@ -675,11 +679,13 @@ namespace img_prinerix
             double[] aDRi = new double[aplArg.Length];
             for (int iNo = 0; iNo < aplArg.Length; iNo++)
             {
+                if (aplArg[iNo] == null) continue;
                 aDRi[iNo] = aplArg[iNo].dRI;
             }
             double[] aDRs = new double[aplArg.Length];
             for (int iNo = 0; iNo < aplArg.Length; iNo++)
             {
+                if (aplArg[iNo] == null) continue;
                 aDRs[iNo] = aplArg[iNo].dRS;
             }
 
@@ -765,11 +771,13 @@ namespace img_prinerix
             double[] aDRi = new double[aplArg.Length];
             for (int iNo = 0; iNo < aplArg.Length; iNo++)
             {
+                if (aplArg[iNo] == null) continue;
                 aDRi[iNo] = aplArg[iNo].dRI;
             }
             double[] aDRs = new double[aplArg.Length];
             for (int iNo = 0; iNo < aplArg.Length; iNo++)
             {
+                if (aplArg[iNo] == null) continue;
                 aDRs[iNo] = aplArg[iNo].dRS;
             }
 
@@ -920,9 +928,9 @@ namespace img_prinerix
             int iColor;
             int[] aiGammaByIDep = aiGammaArg;
             // infoに格納するBitmap
+            System.Drawing.Bitmap bmp = null;
             try
             {
-                System.Drawing.Bitmap bmp ;
                 System.Drawing.Imaging.BitmapData bmpdt;
 
                 if (3 <= plArg.m_iSmpPerPx && Clut.acol8Gray == aColPalArg)
@@ -996,7 +1004,7 @@ namespace img_prinerix
                     {
                         iColorChannelNum = plArg.m_iSmpPerPx;
                     }
-                    iGrayInv = isInvArg ? aColPalArg.Length - 1 : 0x0000;
+                    iGrayInv = isInvArg ? 0xFFFF : 0x0000;
 
                     // 寄せ合わせ描画
                     for (iRow = 0; iRow < iYHeight; iRow++)
@@ -1038,7 +1046,7 @@ namespace img_prinerix
                         System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
 
                     System.Drawing.Imaging.ColorPalette pal = bmp.Palette;
-                    Array.Copy(aColPalArg, pal.Entries, 256);
+                    Array.Copy(aColPalArg, pal.Entries, aColPalArg.Length);
                     bmp.Palette = pal;
 
                     bmpdt =
@@ -1066,6 +1074,7 @@ namespace img_prinerix
                         {
                             yBmp = posBmp.getIPosAtYx(iRow, iCol);
                            
+                            iiY = 0;	// 画素ごとに同じチャネルから
                             iPx = (int)conv.getGrayAtYxs(iRow, iCol, aiOffByRgb[iiY++%3]);
                             aui8[yBmp] = (byte)(aiGammaByIDep[iPx ^ iGrayInv]);
 
@@ -1082,6 +1091,7 @@ namespace img_prinerix
             }
             catch (Exception ex)
             {
+                if (bmp != null) bmp.Dispose();
                 strErrOut = Plane_str.calcBmpFromPlane_Error + "\n"
                                 + string.Format(Plane_str._EX_MSG, ex.Message) + "\n" + ex.StackTrace + "\n";
                 return null;

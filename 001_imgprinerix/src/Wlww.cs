@@ -97,8 +97,8 @@ namespace img_prinerix{
         return;
       }
 
-      double.TryParse(splitted_str[0], out m_dWl);
-      double.TryParse(splitted_str[1], out m_dWw);
+      if(!double.TryParse(splitted_str[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out m_dWl)){ m_dWl = D_WL_DEF; }
+      if(!double.TryParse(splitted_str[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out m_dWw)){ m_dWw = D_WW_DEF; }
 
     }
 
@@ -215,7 +215,7 @@ namespace img_prinerix{
     //override-----------------------
     public override string ToString()
     {
-      return m_dWl.ToString() + "," + m_dWw.ToString();
+      return m_dWl.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + m_dWw.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 
     //-----------------------------
@@ -244,6 +244,7 @@ namespace img_prinerix{
         stwrFile.Dispose();
       }catch(Exception exExeption){
         strErrOut = "img_prinerix.Wlww.saveAs(): " + exExeption.Message + "\n" + exExeption.StackTrace;
+        return true;
       }
       return false;
     }
