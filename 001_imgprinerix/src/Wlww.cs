@@ -1,5 +1,6 @@
 using buf_prinerix;
 using System;
+using System.Globalization;
 using System.IO;
 
 namespace img_prinerix{
@@ -97,8 +98,8 @@ namespace img_prinerix{
         return;
       }
 
-      if(!double.TryParse(splitted_str[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out m_dWl)){ m_dWl = D_WL_DEF; }
-      if(!double.TryParse(splitted_str[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out m_dWw)){ m_dWw = D_WW_DEF; }
+      if(!double.TryParse(splitted_str[0], NumberStyles.Float, CultureInfo.InvariantCulture, out m_dWl)){ m_dWl = D_WL_DEF; }
+      if(!double.TryParse(splitted_str[1], NumberStyles.Float, CultureInfo.InvariantCulture, out m_dWw)){ m_dWw = D_WW_DEF; }
 
     }
 
@@ -215,7 +216,7 @@ namespace img_prinerix{
     //override-----------------------
     public override string ToString()
     {
-      return m_dWl.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + m_dWw.ToString(System.Globalization.CultureInfo.InvariantCulture);
+      return m_dWl.ToString(CultureInfo.InvariantCulture) + "," + m_dWw.ToString(CultureInfo.InvariantCulture);
     }
 
     //-----------------------------
