@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
-using Plane_str = misc.Pele.CEtx;
+using img_prinerix.Properties;
 
 namespace img_prinerix {
     /// <summary>

@@ -1,5 +1,5 @@
 using System;
-using Plane_str = misc.Pele.CEtx;
+using img_prinerix.Properties;
 using System.Drawing;
 
 namespace img_prinerix {

@@ -7,7 +7,7 @@ using misc;
 using IjgLessW32;
 using IjgLessW64;
 
-using Plane_str = misc.Pele.CEtx;
+using img_prinerix.Properties;
 
 namespace img_prinerix {
   public partial class Plane {

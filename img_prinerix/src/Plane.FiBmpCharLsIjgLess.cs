@@ -13,7 +13,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using Plane_str = misc.Pele.CEtx;
+using img_prinerix.Properties;
 
 
 namespace img_prinerix {

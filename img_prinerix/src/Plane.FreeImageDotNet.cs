@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using buf_prinerix;
-using Plane_str = misc.Pele.CEtx;
+using img_prinerix.Properties;
 
 namespace img_prinerix
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Plane_str = misc.Pele.CEtx;
+using img_prinerix.Properties;
 
 namespace img_prinerix
 {
