@@ -46,18 +46,18 @@ namespace img_prinerix {
                 // Create a new FreeImageBitmap
 
                 Plane pl = null;
-                byte[] aut8;
+                byte[] aui8;
                 double[] ad64;
                 short[] ai16;
                 int[] ai32;
                 float[] af32;
                 double[] ad64Cnv;
-                int i, j, k, k00, k10, k11, k01, l;
+                int i, j, k;
 
                 switch (plArg.typData) {
                     case TypData.i8:
                     case TypData.ui8:
-                        aut8 = null;
+                        aui8 = null;
                         if (plArg.m_iSmpPerPx < 1) { return null; } else if (1 == plArg.m_iSmpPerPx) {
                             pl = plArg;
                         } else if (2 == plArg.m_iSmpPerPx) {
@@ -72,10 +72,10 @@ namespace img_prinerix {
                         }
 
                         if (TypData.i8 == pl.typData) {
-                            aut8 = CastConv.convArray(pl.m_ai8Img);
-                            CastConv.invMsb(aut8);
+                            aui8 = CastConv.convArray(pl.m_ai8Img);
+                            CastConv.invMsb(aui8);
                         } else {
-                            aut8 = pl.m_aui8Img;
+                            aui8 = pl.m_aui8Img;
                         }
 
                         if (1 == pl.m_iSmpPerPx) {
@@ -92,7 +92,7 @@ namespace img_prinerix {
                                 // FreeImage:
                                 // left-to-right, bottom-to-top
                                 //
-                                Marshal.Copy(aut8, iWidth * (iScanLine - i - 1), pch, iPxWid);
+                                Marshal.Copy(aui8, iWidth * (iScanLine - i - 1), pch, iPxWid);
                             }
                         } else if (3 <= pl.m_iSmpPerPx) {
                             fiB = new FreeImageAPI64.FreeImageBitmap(iWidth, iScanLine, PixelFormat.Format24bppRgb);
@@ -101,7 +101,7 @@ namespace img_prinerix {
                                 pch = fiB.GetScanlinePointer(j);
                                 // copy the scanline data to the bitmap
 
-                                Marshal.Copy(aut8, 3 * iWidth * (iScanLine - j - 1), pch, 3 * iPxWid);
+                                Marshal.Copy(aui8, 3 * iWidth * (iScanLine - j - 1), pch, 3 * iPxWid);
                             }
                         }
                         break;
@@ -162,11 +162,11 @@ namespace img_prinerix {
                         if (1 == plArg.m_iSmpPerPx) {
                             fiB = new FreeImageAPI64.FreeImageBitmap(plArg.iPxWid, plArg.iPxHei, FreeImageAPI64.FREE_IMAGE_TYPE.FIT_UINT32);
 
-                            for (k00 = 0; k00 < iScanLine; k00++) {
-                                pch = fiB.GetScanlinePointer(k00);
+                            for (i = 0; i < iScanLine; i++) {
+                                pch = fiB.GetScanlinePointer(i);
                                 // copy the scanline data to the bitmap
 
-                                Marshal.Copy(ai32, iWidth * (iScanLine - k00 - 1), pch, iPxWid);
+                                Marshal.Copy(ai32, iWidth * (iScanLine - i - 1), pch, iPxWid);
                             }
                         }
                         break;
@@ -177,29 +177,27 @@ namespace img_prinerix {
                         if (1 == plArg.m_iSmpPerPx) {
                             fiB = new FreeImageAPI64.FreeImageBitmap(plArg.iPxWid, plArg.iPxHei, FreeImageAPI64.FREE_IMAGE_TYPE.FIT_FLOAT);
 
-                            for (k10 = 0; k10 < iScanLine; k10++) {
-                                pch = fiB.GetScanlinePointer(k10);
+                            for (i = 0; i < iScanLine; i++) {
+                                pch = fiB.GetScanlinePointer(i);
                                 // copy the scanline data to the bitmap
 
-                                Marshal.Copy(af32, iWidth * (iScanLine - k10 - 1), pch, iPxWid);
+                                Marshal.Copy(af32, iWidth * (iScanLine - i - 1), pch, iPxWid);
                             }
                         } else if (3 == plArg.m_iSmpPerPx) {
                             fiB = new FreeImageAPI64.FreeImageBitmap(plArg.iPxWid, plArg.iPxHei, FreeImageAPI64.FREE_IMAGE_TYPE.FIT_RGBF);
 
-                            FreeImageAPI64.FreeImageBitmap fibobj = fiB;
-                            for (k11 = 0; k11 < iScanLine; k11++) {
-                                pch = fibobj.GetScanlinePointer(k11);
+                            for (i = 0; i < iScanLine; i++) {
+                                pch = fiB.GetScanlinePointer(i);
                                 // copy the scanline data to the bitmap
 
-                                Marshal.Copy(af32, 3 * iWidth * (iScanLine - k11 - 1), pch, 3 * iPxWid);
+                                Marshal.Copy(af32, 3 * iWidth * (iScanLine - i - 1), pch, 3 * iPxWid);
                             }
                         } else if (4 == plArg.m_iSmpPerPx) {
                             fiB = new FreeImageAPI64.FreeImageBitmap(plArg.iPxWid, plArg.iPxHei, FreeImageAPI64.FREE_IMAGE_TYPE.FIT_RGBAF);
 
-                            FreeImageAPI64.FreeImageBitmap fibobj2 = fiB;
-                            for (int count = 0; count < iScanLine; count++) {
-                                pch = fibobj2.GetScanlinePointer(count);
-                                Marshal.Copy(af32, 4 * iWidth * (iScanLine - count - 1), pch, 4 * iPxWid);
+                            for (i = 0; i < iScanLine; i++) {
+                                pch = fiB.GetScanlinePointer(i);
+                                Marshal.Copy(af32, 4 * iWidth * (iScanLine - i - 1), pch, 4 * iPxWid);
                             }
                         }
                         break;
@@ -207,15 +205,15 @@ namespace img_prinerix {
                         ad64Cnv = plArg.m_ad64Img;
                         if (1 == plArg.m_iSmpPerPx) {
                             fiB = new FreeImageAPI64.FreeImageBitmap(plArg.iPxWid, plArg.iPxHei, FreeImageAPI64.FREE_IMAGE_TYPE.FIT_DOUBLE);
-                            for (k01 = 0; k01 < iScanLine; k01++) {
-                                pch = fiB.GetScanlinePointer(k01);
-                                Marshal.Copy(ad64Cnv, iWidth * (iScanLine - k01 - 1), pch, iPxWid);
+                            for (i = 0; i < iScanLine; i++) {
+                                pch = fiB.GetScanlinePointer(i);
+                                Marshal.Copy(ad64Cnv, iWidth * (iScanLine - i - 1), pch, iPxWid);
                             }
                         } else if (2 == plArg.m_iSmpPerPx) {
                             fiB = new FreeImageAPI64.FreeImageBitmap(plArg.iPxWid, plArg.iPxHei, FreeImageAPI64.FREE_IMAGE_TYPE.FIT_COMPLEX);
-                            for (l = 0; l < iScanLine; l++) {
-                                pch = fiB.GetScanlinePointer(l);
-                                Marshal.Copy(ad64Cnv, 2 * iWidth * (iScanLine - l - 1), pch, 2 * iPxWid);
+                            for (i = 0; i < iScanLine; i++) {
+                                pch = fiB.GetScanlinePointer(i);
+                                Marshal.Copy(ad64Cnv, 2 * iWidth * (iScanLine - i - 1), pch, 2 * iPxWid);
                             }
                         }
                         break;
@@ -235,24 +233,24 @@ namespace img_prinerix {
             out string strErrOut) {
             strErrOut = null;
 
-            if ((FreeImageAPI32.FreeImageBitmap)null == fiBmpArg) {
+            if (null == fiBmpArg) {
                 strErrOut = "Plane::calcAbyFromFiBmp32(): fiBmpArg is null.";
                 return null;
             }
 
             try {
-                MemoryStream f0MeSt = new MemoryStream();
+                MemoryStream memOut = new MemoryStream();
 
-                fiBmpArg.Save(f0MeSt, fmtArg, flagArg);
+                fiBmpArg.Save(memOut, fmtArg, flagArg);
 
                 //Make even number of bytes
                 long lLength;
-                lLength = f0MeSt.Length;
+                lLength = memOut.Length;
                 if (0 != lLength % 2) {
-                    f0MeSt.SetLength(lLength + 1);
+                    memOut.SetLength(lLength + 1);
                 }
 
-                return f0MeSt.ToArray();
+                return memOut.ToArray();
             } catch (Exception ex) {
                 strErrOut = string.Format("Plane::calcAbyFromFiBmp(): Error:{0}\n{1}"
                     , ex.Message, ex.StackTrace);
@@ -267,24 +265,24 @@ namespace img_prinerix {
             out string strErrOut) {
             strErrOut = null;
 
-            if ((FreeImageAPI64.FreeImageBitmap)null == fiBmpArg) {
+            if (null == fiBmpArg) {
                 strErrOut = "Plane::calcAbyFromFiBmp64(): fiBmpArg is null.";
                 return null;
             }
 
             try {
-                MemoryStream f0MeSt = new MemoryStream();
+                MemoryStream memOut = new MemoryStream();
 
-                fiBmpArg.Save(f0MeSt, fmtArg, flagArg);
+                fiBmpArg.Save(memOut, fmtArg, flagArg);
 
                 //Make even number of bytes
                 long lLength;
-                lLength = f0MeSt.Length;
+                lLength = memOut.Length;
                 if (0 != lLength % 2) {
-                    f0MeSt.SetLength(lLength + 1);
+                    memOut.SetLength(lLength + 1);
                 }
 
-                return f0MeSt.ToArray();
+                return memOut.ToArray();
             } catch (Exception ex) {
                 strErrOut = string.Format("Plane::calcAbyFromFiBmp(): Error:{0}\n{1}"
                     , ex.Message, ex.StackTrace);
@@ -297,8 +295,7 @@ namespace img_prinerix {
             FreeImageAPI32.FREE_IMAGE_FORMAT fmtArg,
             FreeImageAPI32.FREE_IMAGE_SAVE_FLAGS flagArg,
             out string strErrOut) {
-            bBuf fl0Buf = new bBuf(calcAbyFromFiBmp32(fiBmpArg, fmtArg, flagArg, out strErrOut));
-            return fl0Buf;
+            return new bBuf(calcAbyFromFiBmp32(fiBmpArg, fmtArg, flagArg, out strErrOut));
         }
 
         private static bBuf calcBufFromFiBmp64(
@@ -306,16 +303,14 @@ namespace img_prinerix {
             FreeImageAPI64.FREE_IMAGE_FORMAT fmtArg,
             FreeImageAPI64.FREE_IMAGE_SAVE_FLAGS flagArg,
             out string strErrOut) {
-            bBuf fl0Buf = new bBuf(calcAbyFromFiBmp64(fiBmpArg, fmtArg, flagArg, out strErrOut));
-            return fl0Buf;
+            return new bBuf(calcAbyFromFiBmp64(fiBmpArg, fmtArg, flagArg, out strErrOut));
         }
         private static bString calcBstrFromFiBmp32(
               FreeImageAPI32.FreeImageBitmap fiBmpArg,
             FreeImageAPI32.FREE_IMAGE_FORMAT fmtArg,
             FreeImageAPI32.FREE_IMAGE_SAVE_FLAGS flagArg,
             out string strErrOut) {
-            bString fl0bStr = new bString(calcBufFromFiBmp32(fiBmpArg, fmtArg, flagArg, out strErrOut));
-            return fl0bStr;
+            return new bString(calcBufFromFiBmp32(fiBmpArg, fmtArg, flagArg, out strErrOut));
         }
 
         public static bString calcBstrFromFiBmp64(
@@ -323,52 +318,51 @@ namespace img_prinerix {
             FreeImageAPI64.FREE_IMAGE_FORMAT fmtArg,
             FreeImageAPI64.FREE_IMAGE_SAVE_FLAGS flagArg,
             out string strErrOut) {
-            bString fl0bStr = new bString(calcBufFromFiBmp64(fiBmpArg, fmtArg, flagArg, out strErrOut));
-            return fl0bStr;
+            return new bString(calcBufFromFiBmp64(fiBmpArg, fmtArg, flagArg, out strErrOut));
         }
 
         /// <summary>
         /// This method calculates a number of bytes per sample on a JpegLs file.
         /// </summary>
         private static int calcDepthOfCharLs32(bString bstrArg, bool isSignedArg) {
-            if (null == (object)bstrArg) {
+            if (null == bstrArg) {
                 return 0;
             }
 
-            CharLsW32.CharLsW c0CharLsW = new CharLsW32.CharLsW();
+            CharLsW32.CharLsW charLs = new CharLsW32.CharLsW();
 
-            bBuf fl0Buf_Cmp = bstrArg.readToBbuf();
-            c0CharLsW.abyCmp = fl0Buf_Cmp.abyData;
+            bBuf bufCmp = bstrArg.readToBbuf();
+            charLs.abyCmp = bufCmp.abyData;
 
-            if (c0CharLsW.JpegLsReadHeader()) {
+            if (charLs.JpegLsReadHeader()) {
                 return 0;
             }
 
-            if (0 == c0CharLsW.iComponents) {
+            if (0 == charLs.iComponents) {
                 return 0;
             }
 
-            return c0CharLsW.iBytesPerSample;
+            return charLs.iBytesPerSample;
         }
         private static int calcDepthOfCharLs64(bString bstrArg, bool isSignedArg) {
-            if (null == (object)bstrArg) {
+            if (null == bstrArg) {
                 return 0;
             }
 
-            CharLsW64.CharLsW c0CharLsW = new CharLsW64.CharLsW();
+            CharLsW64.CharLsW charLs = new CharLsW64.CharLsW();
 
-            bBuf fl0Buf_Cmp = bstrArg.readToBbuf();
-            c0CharLsW.abyCmp = fl0Buf_Cmp.abyData;
+            bBuf bufCmp = bstrArg.readToBbuf();
+            charLs.abyCmp = bufCmp.abyData;
 
-            if (c0CharLsW.JpegLsReadHeader()) {
+            if (charLs.JpegLsReadHeader()) {
                 return 0;
             }
 
-            if (0 == c0CharLsW.iComponents) {
+            if (0 == charLs.iComponents) {
                 return 0;
             }
 
-            return c0CharLsW.iBytesPerSample;
+            return charLs.iBytesPerSample;
         }
         public static int calcDepthOfCharLs(bString bstrArg, bool isSignedArg) {
             if (4 == IntPtr.Size) {
@@ -381,42 +375,42 @@ namespace img_prinerix {
         private static Plane calcPlaneFromBstrImgByCharLs32(bString bstrArg, Bool3 is3SignedArg, double dRsArg, double dRiArg, out string strErrOut) {
             strErrOut = null;
 
-            if (null == (object)bstrArg) {
+            if (null == bstrArg) {
                 strErrOut = "calcPlaneFromBstrImgByCharLs(): bstrArg is null.";
                 return null;
             }
 
-            CharLsW32.CharLsW c0CharLsW = new CharLsW32.CharLsW();
+            CharLsW32.CharLsW charLs = new CharLsW32.CharLsW();
 
-            bBuf fl0Buf_Cmp = bstrArg.readToBbuf();
-            c0CharLsW.abyCmp = fl0Buf_Cmp.abyData;
+            bBuf bufCmp = bstrArg.readToBbuf();
+            charLs.abyCmp = bufCmp.abyData;
 
-            if (c0CharLsW.JpegLsReadHeader() || (0 == c0CharLsW.iComponents) || c0CharLsW.JpegLsDecode()) {
+            if (charLs.JpegLsReadHeader() || (0 == charLs.iComponents) || charLs.JpegLsDecode()) {
                 strErrOut = "calcPlaneFromBstrImgByCharLs(): CharLsW failed during decoding.";
                 return null;
             }
 
-            switch (c0CharLsW.iBytesPerSample) {
+            switch (charLs.iBytesPerSample) {
                 case 1:
                     if (Bool3.true_ == is3SignedArg) {
-                        sbyte[] ai8Img = CastConv.convArray(c0CharLsW.aui8UnCmp);
-                        return new Plane(ai8Img, c0CharLsW.iHeight, c0CharLsW.iWidth, c0CharLsW.iComponents, dRsArg, dRiArg);
+                        sbyte[] ai8Img = CastConv.convArray(charLs.aui8UnCmp);
+                        return new Plane(ai8Img, charLs.iHeight, charLs.iWidth, charLs.iComponents, dRsArg, dRiArg);
                     } else {
-                        return new Plane(c0CharLsW.aui8UnCmp, c0CharLsW.iHeight, c0CharLsW.iWidth, c0CharLsW.iComponents, dRsArg, dRiArg);
+                        return new Plane(charLs.aui8UnCmp, charLs.iHeight, charLs.iWidth, charLs.iComponents, dRsArg, dRiArg);
                     }
                 case 2:
                     if (Bool3.true_ == is3SignedArg || Bool3.depend_ == is3SignedArg) {
-                        short[] ai16Img = CastConv.convArray(c0CharLsW.aui16UnCmp);
-                        return new Plane(ai16Img, c0CharLsW.iHeight, c0CharLsW.iWidth, c0CharLsW.iComponents, dRsArg, dRiArg);
+                        short[] ai16Img = CastConv.convArray(charLs.aui16UnCmp);
+                        return new Plane(ai16Img, charLs.iHeight, charLs.iWidth, charLs.iComponents, dRsArg, dRiArg);
                     } else {
-                        return new Plane(c0CharLsW.aui16UnCmp, c0CharLsW.iHeight, c0CharLsW.iWidth, c0CharLsW.iComponents, dRsArg, dRiArg);
+                        return new Plane(charLs.aui16UnCmp, charLs.iHeight, charLs.iWidth, charLs.iComponents, dRsArg, dRiArg);
                     }
                 case 4:
                     if (Bool3.true_ == is3SignedArg || Bool3.depend_ == is3SignedArg) {
-                        int[] ai32Img = CastConv.convArray(c0CharLsW.aui32UnCmp);
-                        return new Plane(ai32Img, c0CharLsW.iHeight, c0CharLsW.iWidth, c0CharLsW.iComponents, dRsArg, dRiArg);
+                        int[] ai32Img = CastConv.convArray(charLs.aui32UnCmp);
+                        return new Plane(ai32Img, charLs.iHeight, charLs.iWidth, charLs.iComponents, dRsArg, dRiArg);
                     } else {
-                        return new Plane(c0CharLsW.aui32UnCmp, c0CharLsW.iHeight, c0CharLsW.iWidth, c0CharLsW.iComponents, dRsArg, dRiArg);
+                        return new Plane(charLs.aui32UnCmp, charLs.iHeight, charLs.iWidth, charLs.iComponents, dRsArg, dRiArg);
                     }
             }
             return null;
@@ -425,42 +419,42 @@ namespace img_prinerix {
         private static Plane calcPlaneFromBstrImgByCharLs64(bString bstrArg, Bool3 is3SignedArg, double dRsArg, double dRiArg, out string strErrOut) {
             strErrOut = null;
 
-            if (null == (object)bstrArg) {
+            if (null == bstrArg) {
                 strErrOut = "calcPlaneFromBstrImgByCharLs(): bstrArg is null.";
                 return null;
             }
 
-            CharLsW64.CharLsW c0CharLsW = new CharLsW64.CharLsW();
+            CharLsW64.CharLsW charLs = new CharLsW64.CharLsW();
 
-            bBuf fl0Buf_Cmp = bstrArg.readToBbuf();
-            c0CharLsW.abyCmp = fl0Buf_Cmp.abyData;
+            bBuf bufCmp = bstrArg.readToBbuf();
+            charLs.abyCmp = bufCmp.abyData;
 
-            if (c0CharLsW.JpegLsReadHeader() || (0 == c0CharLsW.iComponents) || c0CharLsW.JpegLsDecode()) {
+            if (charLs.JpegLsReadHeader() || (0 == charLs.iComponents) || charLs.JpegLsDecode()) {
                 strErrOut = "calcPlaneFromBstrImgByCharLs(): CharLsW failed during decoding.";
                 return null;
             }
 
-            switch (c0CharLsW.iBytesPerSample) {
+            switch (charLs.iBytesPerSample) {
                 case 1:
                     if (Bool3.true_ == is3SignedArg) {
-                        sbyte[] ai8Img = CastConv.convArray(c0CharLsW.aui8UnCmp);
-                        return new Plane(ai8Img, c0CharLsW.iHeight, c0CharLsW.iWidth, c0CharLsW.iComponents, dRsArg, dRiArg);
+                        sbyte[] ai8Img = CastConv.convArray(charLs.aui8UnCmp);
+                        return new Plane(ai8Img, charLs.iHeight, charLs.iWidth, charLs.iComponents, dRsArg, dRiArg);
                     } else {
-                        return new Plane(c0CharLsW.aui8UnCmp, c0CharLsW.iHeight, c0CharLsW.iWidth, c0CharLsW.iComponents, dRsArg, dRiArg);
+                        return new Plane(charLs.aui8UnCmp, charLs.iHeight, charLs.iWidth, charLs.iComponents, dRsArg, dRiArg);
                     }
                 case 2:
                     if (Bool3.true_ == is3SignedArg || Bool3.depend_ == is3SignedArg) {
-                        short[] ai16Img = CastConv.convArray(c0CharLsW.aui16UnCmp);
-                        return new Plane(ai16Img, c0CharLsW.iHeight, c0CharLsW.iWidth, c0CharLsW.iComponents, dRsArg, dRiArg);
+                        short[] ai16Img = CastConv.convArray(charLs.aui16UnCmp);
+                        return new Plane(ai16Img, charLs.iHeight, charLs.iWidth, charLs.iComponents, dRsArg, dRiArg);
                     } else {
-                        return new Plane(c0CharLsW.aui16UnCmp, c0CharLsW.iHeight, c0CharLsW.iWidth, c0CharLsW.iComponents, dRsArg, dRiArg);
+                        return new Plane(charLs.aui16UnCmp, charLs.iHeight, charLs.iWidth, charLs.iComponents, dRsArg, dRiArg);
                     }
                 case 4:
                     if (Bool3.true_ == is3SignedArg || Bool3.depend_ == is3SignedArg) {
-                        int[] ai32Img = CastConv.convArray(c0CharLsW.aui32UnCmp);
-                        return new Plane(ai32Img, c0CharLsW.iHeight, c0CharLsW.iWidth, c0CharLsW.iComponents, dRsArg, dRiArg);
+                        int[] ai32Img = CastConv.convArray(charLs.aui32UnCmp);
+                        return new Plane(ai32Img, charLs.iHeight, charLs.iWidth, charLs.iComponents, dRsArg, dRiArg);
                     } else {
-                        return new Plane(c0CharLsW.aui32UnCmp, c0CharLsW.iHeight, c0CharLsW.iWidth, c0CharLsW.iComponents, dRsArg, dRiArg);
+                        return new Plane(charLs.aui32UnCmp, charLs.iHeight, charLs.iWidth, charLs.iComponents, dRsArg, dRiArg);
                     }
             }
             return null;
@@ -500,63 +494,63 @@ namespace img_prinerix {
                 }
             }
 
-            CharLsW32.CharLsW c0CharLsW = new CharLsW32.CharLsW();
+            CharLsW32.CharLsW charLs = new CharLsW32.CharLsW();
 
-            c0CharLsW.setPara(pl.iDepth, pl.m_iSmpPerPx, pl.iPxWid, pl.iPxWid, pl.iPxHei, iErrArg);
+            charLs.setPara(pl.iDepth, pl.m_iSmpPerPx, pl.iPxWid, pl.iPxWid, pl.iPxHei, iErrArg);
             switch (pl.typData) {
                 case TypData.i8:
                 case TypData.ui8:
-                    byte[] syu8Y3 = null;
+                    byte[] aui8 = null;
 
-                    if (pl.typData == TypData.ui8) { syu8Y3 = pl.m_aui8Img; }
+                    if (pl.typData == TypData.ui8) { aui8 = pl.m_aui8Img; }
                     if (pl.typData == TypData.i8) {
-                        syu8Y3 = CastConv.convArray(pl.m_ai8Img);
-                        CastConv.invMsb(syu8Y3);
+                        aui8 = CastConv.convArray(pl.m_ai8Img);
+                        CastConv.invMsb(aui8);
                     }
-                    if (null == syu8Y3) {
+                    if (null == aui8) {
                         strErrOut = "calcAbyFromPlaneByCharLs(plane plArg, int iErrArg): source not set.";
                         return null;
                     }
-                    c0CharLsW.aui8UnCmp = syu8Y3;
+                    charLs.aui8UnCmp = aui8;
                     break;
 
                 case TypData.i16:
                 case TypData.ui16:
-                    ushort[] syu16Y3 = null;
-                    if (pl.typData == TypData.ui16) { syu16Y3 = pl.m_aui16Img; }
+                    ushort[] aui16 = null;
+                    if (pl.typData == TypData.ui16) { aui16 = pl.m_aui16Img; }
                     if (pl.typData == TypData.i16) {
-                        syu16Y3 = CastConv.convArray(pl.m_ai16Img);
-                        CastConv.invMsb(syu16Y3);
+                        aui16 = CastConv.convArray(pl.m_ai16Img);
+                        CastConv.invMsb(aui16);
                     }
-                    if (null == syu16Y3) {
+                    if (null == aui16) {
                         strErrOut = "calcAbyFromPlaneByCharLs(plane plArg, int iErrArg): source not set.";
                         return null;
                     }
-                    c0CharLsW.aui16UnCmp = syu16Y3;
+                    charLs.aui16UnCmp = aui16;
                     break;
 
                 case TypData.i32:
                 case TypData.ui32:
-                    uint[] syu32Y3 = null;
-                    if (pl.typData == TypData.ui32) { syu32Y3 = pl.m_aui32Img; }
+                    uint[] aui32 = null;
+                    if (pl.typData == TypData.ui32) { aui32 = pl.m_aui32Img; }
                     if (pl.typData == TypData.i32) {
-                        syu32Y3 = CastConv.convArray(pl.m_ai32Img);
-                        CastConv.invMsb(syu32Y3);
+                        aui32 = CastConv.convArray(pl.m_ai32Img);
+                        CastConv.invMsb(aui32);
                     }
-                    if (null == syu32Y3) {
+                    if (null == aui32) {
                         strErrOut = "calcAbyFromPlaneByCharLs(plane plArg, int iErrArg): source not set.";
                         return null;
                     }
-                    c0CharLsW.aui32UnCmp = syu32Y3;
+                    charLs.aui32UnCmp = aui32;
                     break;
             }
 
-            if (c0CharLsW.JpegLsEncode()) {
+            if (charLs.JpegLsEncode()) {
                 strErrOut = "calcAbyFromPlaneByCharLs(plane plArg, int iErrArg): Encode failed.";
                 return null;
             }
 
-            return c0CharLsW.abyCmp;
+            return charLs.abyCmp;
         }
 
         private static byte[] calcAbyFromPlaneByCharLs64(Plane plArg, int iErrArg, out string strErrOut) {
@@ -582,65 +576,65 @@ namespace img_prinerix {
                 }
             }
 
-            CharLsW64.CharLsW c0CharLsW = new CharLsW64.CharLsW();
+            CharLsW64.CharLsW charLs = new CharLsW64.CharLsW();
 
-            c0CharLsW.setPara(pl.iDepth, pl.m_iSmpPerPx, pl.iPxWid, pl.iPxWid, pl.iPxHei, iErrArg);
+            charLs.setPara(pl.iDepth, pl.m_iSmpPerPx, pl.iPxWid, pl.iPxWid, pl.iPxHei, iErrArg);
             switch (pl.typData) {
                 case TypData.i8:
                 case TypData.ui8:
-                    byte[] syu8Y3 = null;
+                    byte[] aui8 = null;
 
-                    if (pl.typData == TypData.ui8) { syu8Y3 = pl.m_aui8Img; }
+                    if (pl.typData == TypData.ui8) { aui8 = pl.m_aui8Img; }
                     if (pl.typData == TypData.i8) {
-                        syu8Y3 = CastConv.convArray(pl.m_ai8Img);
-                        CastConv.invMsb(syu8Y3);
+                        aui8 = CastConv.convArray(pl.m_ai8Img);
+                        CastConv.invMsb(aui8);
                     }
-                    if (null == syu8Y3) {
+                    if (null == aui8) {
                         strErrOut = "calcAbyFromPlaneByCharLs(plane plArg, int iErrArg): source not set.";
                         return null;
                     }
-                    c0CharLsW.aui8UnCmp = syu8Y3;
+                    charLs.aui8UnCmp = aui8;
                     break;
 
                 case TypData.i16:
                 case TypData.ui16:
-                    ushort[] syu16Y3 = null;
+                    ushort[] aui16 = null;
 
-                    if (pl.typData == TypData.ui16) { syu16Y3 = pl.m_aui16Img; }
+                    if (pl.typData == TypData.ui16) { aui16 = pl.m_aui16Img; }
                     if (pl.typData == TypData.i16) {
-                        syu16Y3 = CastConv.convArray(pl.m_ai16Img);
-                        CastConv.invMsb(syu16Y3);
+                        aui16 = CastConv.convArray(pl.m_ai16Img);
+                        CastConv.invMsb(aui16);
                     }
-                    if (null == syu16Y3) {
+                    if (null == aui16) {
                         strErrOut = "calcAbyFromPlaneByCharLs(plane plArg, int iErrArg): source not set.";
                         return null;
                     }
-                    c0CharLsW.aui16UnCmp = syu16Y3;
+                    charLs.aui16UnCmp = aui16;
                     break;
 
                 case TypData.i32:
                 case TypData.ui32:
-                    uint[] syu32Y3 = null;
+                    uint[] aui32 = null;
 
-                    if (pl.typData == TypData.ui32) { syu32Y3 = pl.m_aui32Img; }
+                    if (pl.typData == TypData.ui32) { aui32 = pl.m_aui32Img; }
                     if (pl.typData == TypData.i32) {
-                        syu32Y3 = CastConv.convArray(pl.m_ai32Img);
-                        CastConv.invMsb(syu32Y3);
+                        aui32 = CastConv.convArray(pl.m_ai32Img);
+                        CastConv.invMsb(aui32);
                     }
-                    if (null == syu32Y3) {
+                    if (null == aui32) {
                         strErrOut = "calcAbyFromPlaneByCharLs(plane plArg, int iErrArg): source not set.";
                         return null;
                     }
-                    c0CharLsW.aui32UnCmp = syu32Y3;
+                    charLs.aui32UnCmp = aui32;
                     break;
             }
 
-            if (c0CharLsW.JpegLsEncode()) {
+            if (charLs.JpegLsEncode()) {
                 strErrOut = "calcAbyFromPlaneByCharLs(plane plArg, int iErrArg): Encode failed.";
                 return null;
             }
 
-            return c0CharLsW.abyCmp;
+            return charLs.abyCmp;
         }
 
         /// <summary>
@@ -657,73 +651,73 @@ namespace img_prinerix {
         private static Plane calcPlaneFromBstrImgByIjgLess32(bString bstrArg, bool isSignedArg, double dRsArg, double dRiArg, out string strErrOut) {
             strErrOut = null;
 
-            if (null == (object)bstrArg) {
+            if (null == bstrArg) {
                 strErrOut = "calcPlaneFromBstrImgByIjgLess(): bstrArg is null.";
                 return null;
             }
 
-            IjgLessW32.IjgLessW c0IjgLessW = new IjgLessW32.IjgLessW();
-            c0IjgLessW.isDllDlg = Plane.isDllDlg;
+            IjgLessW32.IjgLessW ijgLess = new IjgLessW32.IjgLessW();
+            ijgLess.isDllDlg = Plane.isDllDlg;
 
-            bBuf fl0Buf_Cmp = bstrArg.readToBbuf();
-            c0IjgLessW.abyCmp = fl0Buf_Cmp.abyData;
+            bBuf bufCmp = bstrArg.readToBbuf();
+            ijgLess.abyCmp = bufCmp.abyData;
 
-            if (c0IjgLessW.IjgLessReadHeader()) {
-                if (null != c0IjgLessW.strErr) { strErrOut = c0IjgLessW.strErr; }
+            if (ijgLess.IjgLessReadHeader()) {
+                if (null != ijgLess.strErr) { strErrOut = ijgLess.strErr; }
                 return null;
             }
 
-            if (c0IjgLessW.IjgLessReadData()) {
-                if (null != c0IjgLessW.strErr) { strErrOut = c0IjgLessW.strErr; }
+            if (ijgLess.IjgLessReadData()) {
+                if (null != ijgLess.strErr) { strErrOut = ijgLess.strErr; }
                 return null;
             }
 
-            if (null == c0IjgLessW.aui16UnCmp) {
+            if (null == ijgLess.aui16UnCmp) {
                 strErrOut = "calcPlaneFromBstrImgByIjgLess(): Output of the encoder is null.";
                 return null;
             }
 
             if (isSignedArg) {
-                short[] sy16Img = CastConv.convArray(c0IjgLessW.aui16UnCmp);
-                return new Plane(sy16Img, c0IjgLessW.iHeight, c0IjgLessW.iWidth, c0IjgLessW.iComponents, dRsArg, dRiArg);
+                short[] ai16Img = CastConv.convArray(ijgLess.aui16UnCmp);
+                return new Plane(ai16Img, ijgLess.iHeight, ijgLess.iWidth, ijgLess.iComponents, dRsArg, dRiArg);
             } else {
-                return new Plane(c0IjgLessW.aui16UnCmp, c0IjgLessW.iHeight, c0IjgLessW.iWidth, c0IjgLessW.iComponents, dRsArg, dRiArg);
+                return new Plane(ijgLess.aui16UnCmp, ijgLess.iHeight, ijgLess.iWidth, ijgLess.iComponents, dRsArg, dRiArg);
             }
         }
         private static Plane calcPlaneFromBstrImgByIjgLess64(bString bstrArg, bool isSignedArg, double dRsArg, double dRiArg, out string strErrOut) {
             strErrOut = null;
 
-            if (null == (object)bstrArg) {
+            if (null == bstrArg) {
                 strErrOut = "calcPlaneFromBstrImgByIjgLess(): bstrArg is null.";
                 return null;
             }
 
-            IjgLessW64.IjgLessW c0IjgLessW = new IjgLessW64.IjgLessW();
-            c0IjgLessW.isDllDlg = Plane.isDllDlg;
+            IjgLessW64.IjgLessW ijgLess = new IjgLessW64.IjgLessW();
+            ijgLess.isDllDlg = Plane.isDllDlg;
 
-            bBuf fl0Buf_Cmp = bstrArg.readToBbuf();
-            c0IjgLessW.abyCmp = fl0Buf_Cmp.abyData;
+            bBuf bufCmp = bstrArg.readToBbuf();
+            ijgLess.abyCmp = bufCmp.abyData;
 
-            if (c0IjgLessW.IjgLessReadHeader()) {
-                if (null != c0IjgLessW.strErr) { strErrOut = c0IjgLessW.strErr; }
+            if (ijgLess.IjgLessReadHeader()) {
+                if (null != ijgLess.strErr) { strErrOut = ijgLess.strErr; }
                 return null;
             }
 
-            if (c0IjgLessW.IjgLessReadData()) {
-                if (null != c0IjgLessW.strErr) { strErrOut = c0IjgLessW.strErr; }
+            if (ijgLess.IjgLessReadData()) {
+                if (null != ijgLess.strErr) { strErrOut = ijgLess.strErr; }
                 return null;
             }
 
-            if (null == c0IjgLessW.aui16UnCmp) {
+            if (null == ijgLess.aui16UnCmp) {
                 strErrOut = "calcPlaneFromBstrImgByIjgLess(): Output of the encoder is null.";
                 return null;
             }
 
             if (isSignedArg) {
-                short[] sy16Img = CastConv.convArray(c0IjgLessW.aui16UnCmp);
-                return new Plane(sy16Img, c0IjgLessW.iHeight, c0IjgLessW.iWidth, c0IjgLessW.iComponents, dRsArg, dRiArg);
+                short[] ai16Img = CastConv.convArray(ijgLess.aui16UnCmp);
+                return new Plane(ai16Img, ijgLess.iHeight, ijgLess.iWidth, ijgLess.iComponents, dRsArg, dRiArg);
             } else {
-                return new Plane(c0IjgLessW.aui16UnCmp, c0IjgLessW.iHeight, c0IjgLessW.iWidth, c0IjgLessW.iComponents, dRsArg, dRiArg);
+                return new Plane(ijgLess.aui16UnCmp, ijgLess.iHeight, ijgLess.iWidth, ijgLess.iComponents, dRsArg, dRiArg);
             }
         }
 
@@ -741,72 +735,72 @@ namespace img_prinerix {
         private static Plane calcPlaneFromBstrImgByIjgLess32(bString bstrArg, int iSmpArg, int iWidArg, int iHeiArg, bool isSignedArg, double dRsArg, double dRiArg, out string strErrOut) {
             strErrOut = null;
 
-            if (null == (object)bstrArg) {
+            if (null == bstrArg) {
                 strErrOut = "calcPlaneFromBstrImgByIjgLess(): bstrArg is null.";
                 return null;
             }
 
-            IjgLessW32.IjgLessW c0IjgLessW = new IjgLessW32.IjgLessW();
+            IjgLessW32.IjgLessW ijgLess = new IjgLessW32.IjgLessW();
 
-            bBuf fl0Buf_Cmp = bstrArg.readToBbuf();
-            c0IjgLessW.abyCmp = fl0Buf_Cmp.abyData;
+            bBuf bufCmp = bstrArg.readToBbuf();
+            ijgLess.abyCmp = bufCmp.abyData;
 
-            c0IjgLessW.iComponents = iSmpArg;
-            c0IjgLessW.iWidth = iWidArg;
-            c0IjgLessW.iHeight = iHeiArg;
+            ijgLess.iComponents = iSmpArg;
+            ijgLess.iWidth = iWidArg;
+            ijgLess.iHeight = iHeiArg;
 
-            if (c0IjgLessW.IjgLessReadData()) {
-                if (null != c0IjgLessW.strErr) { strErrOut = c0IjgLessW.strErr; }
+            if (ijgLess.IjgLessReadData()) {
+                if (null != ijgLess.strErr) { strErrOut = ijgLess.strErr; }
                 return null;
             }
 
-            if (null == c0IjgLessW.aui16UnCmp) {
+            if (null == ijgLess.aui16UnCmp) {
                 strErrOut = "calcPlaneFromBstrImgByIjgLess(): Output of the encoder is null.";
                 return null;
             }
 
             if (isSignedArg) {
-                short[] sy16Img = CastConv.convArray(c0IjgLessW.aui16UnCmp);
-                CastConv.invMsb(sy16Img);
-                return new Plane(sy16Img, c0IjgLessW.iHeight, c0IjgLessW.iWidth, c0IjgLessW.iComponents, dRsArg, dRiArg);
+                short[] ai16Img = CastConv.convArray(ijgLess.aui16UnCmp);
+                CastConv.invMsb(ai16Img);
+                return new Plane(ai16Img, ijgLess.iHeight, ijgLess.iWidth, ijgLess.iComponents, dRsArg, dRiArg);
             } else {
-                return new Plane(c0IjgLessW.aui16UnCmp, c0IjgLessW.iHeight, c0IjgLessW.iWidth, c0IjgLessW.iComponents, dRsArg, dRiArg);
+                return new Plane(ijgLess.aui16UnCmp, ijgLess.iHeight, ijgLess.iWidth, ijgLess.iComponents, dRsArg, dRiArg);
             }
         }
 
         private static Plane calcPlaneFromBstrImgByIjgLess64(bString bstrArg, int iSmpArg, int iWidArg, int iHeiArg, bool isSignedArg, double dRsArg, double dRiArg, out string strErrOut) {
             strErrOut = null;
 
-            if (null == (object)bstrArg) {
+            if (null == bstrArg) {
                 strErrOut = "calcPlaneFromBstrImgByIjgLess(): bstrArg is null.";
                 return null;
             }
 
-            IjgLessW64.IjgLessW c0IjgLessW = new IjgLessW64.IjgLessW();
+            IjgLessW64.IjgLessW ijgLess = new IjgLessW64.IjgLessW();
 
-            bBuf fl0Buf_Cmp = bstrArg.readToBbuf();
-            c0IjgLessW.abyCmp = fl0Buf_Cmp.abyData;
+            bBuf bufCmp = bstrArg.readToBbuf();
+            ijgLess.abyCmp = bufCmp.abyData;
 
-            c0IjgLessW.iComponents = iSmpArg;
-            c0IjgLessW.iWidth = iWidArg;
-            c0IjgLessW.iHeight = iHeiArg;
+            ijgLess.iComponents = iSmpArg;
+            ijgLess.iWidth = iWidArg;
+            ijgLess.iHeight = iHeiArg;
 
-            if (c0IjgLessW.IjgLessReadData()) {
-                if (null != c0IjgLessW.strErr) { strErrOut = c0IjgLessW.strErr; }
+            if (ijgLess.IjgLessReadData()) {
+                if (null != ijgLess.strErr) { strErrOut = ijgLess.strErr; }
                 return null;
             }
 
-            if (null == c0IjgLessW.aui16UnCmp) {
+            if (null == ijgLess.aui16UnCmp) {
                 strErrOut = "calcPlaneFromBstrImgByIjgLess(): Output of the encoder is null.";
                 return null;
             }
 
             if (isSignedArg) {
-                short[] sy16Img = CastConv.convArray(c0IjgLessW.aui16UnCmp);
-                CastConv.invMsb(sy16Img);
-                return new Plane(sy16Img, c0IjgLessW.iHeight, c0IjgLessW.iWidth, c0IjgLessW.iComponents, dRsArg, dRiArg);
+                short[] ai16Img = CastConv.convArray(ijgLess.aui16UnCmp);
+                CastConv.invMsb(ai16Img);
+                return new Plane(ai16Img, ijgLess.iHeight, ijgLess.iWidth, ijgLess.iComponents, dRsArg, dRiArg);
             } else {
-                return new Plane(c0IjgLessW.aui16UnCmp, c0IjgLessW.iHeight, c0IjgLessW.iWidth, c0IjgLessW.iComponents, dRsArg, dRiArg);
+                return new Plane(ijgLess.aui16UnCmp, ijgLess.iHeight, ijgLess.iWidth, ijgLess.iComponents, dRsArg, dRiArg);
             }
         }
 

@@ -968,7 +968,7 @@ namespace img_prinerix
                 {
                     case TypData.i8:
                     case TypData.ui8:
-                        byte[] ui8imgTmp = null;
+                        byte[] aui8 = null;
 
                         if (plArg.m_iSmpPerPx < 1)
                         {
@@ -1000,10 +1000,10 @@ namespace img_prinerix
 
                         if (TypData.i8 == plLoc.typData)
                         {
-                            ui8imgTmp = misc.CastConv.convArray(plLoc.m_ai8Img);
-                            misc.CastConv.invMsb(ui8imgTmp);
+                            aui8 = misc.CastConv.convArray(plLoc.m_ai8Img);
+                            misc.CastConv.invMsb(aui8);
                         }
-                        else { ui8imgTmp = plLoc.m_aui8Img; }
+                        else { aui8 = plLoc.m_aui8Img; }
 
                         if (1 == plLoc.m_iSmpPerPx)
                         {
@@ -1015,7 +1015,7 @@ namespace img_prinerix
                             {
                                 ip = filocBmp.GetScanlinePointer(iy);
                                 System.Runtime.InteropServices.Marshal.Copy(
-                                    ui8imgTmp,
+                                    aui8,
                                     iPxWidTmp * (iPxHeiLoc - iy - 1),
                                     ip,
                                     iPxWidLoc);
@@ -1031,7 +1031,7 @@ namespace img_prinerix
                             {
                                 ip = filocBmp.GetScanlinePointer(iy);
                                 System.Runtime.InteropServices.Marshal.Copy(
-                                    ui8imgTmp,
+                                    aui8,
                                     3 * iPxWidTmp * (iPxHeiLoc - iy - 1),
                                     ip,
                                     3 * iPxWidLoc);
@@ -1042,7 +1042,7 @@ namespace img_prinerix
 
                     case TypData.i16:
                     case TypData.ui16:
-                        Int16[] si16imgTmp = null;
+                        Int16[] ai16 = null;
 
                         if (plArg.m_iSmpPerPx < 1)
                         {
@@ -1074,14 +1074,14 @@ namespace img_prinerix
 
                         if (TypData.i16 == plLoc.typData)
                         {
-                            si16imgTmp = (null == plLoc.m_ai16Img)
+                            ai16 = (null == plLoc.m_ai16Img)
                                 ? null
                                 : (Int16[])plLoc.m_ai16Img.Clone();
-                            misc.CastConv.invMsb(si16imgTmp);
+                            misc.CastConv.invMsb(ai16);
                         }
                         else
                         {
-                            si16imgTmp = misc.CastConv.convArray(plLoc.m_aui16Img);
+                            ai16 = misc.CastConv.convArray(plLoc.m_aui16Img);
                         }
 
                         if (1 == plLoc.m_iSmpPerPx)
@@ -1094,7 +1094,7 @@ namespace img_prinerix
                             {
                                 ip = filocBmp.GetScanlinePointer(iy);
                                 System.Runtime.InteropServices.Marshal.Copy(
-                                    si16imgTmp,
+                                    ai16,
                                     iPxWidTmp * (iPxHeiLoc - iy - 1),
                                     ip,
                                     iPxWidLoc);
@@ -1110,7 +1110,7 @@ namespace img_prinerix
                             {
                                 ip = filocBmp.GetScanlinePointer(iy);
                                 System.Runtime.InteropServices.Marshal.Copy(
-                                    si16imgTmp,
+                                    ai16,
                                     3 * iPxWidTmp * (iPxHeiLoc - iy - 1),
                                     ip,
                                     3 * iPxWidLoc);
@@ -1121,18 +1121,18 @@ namespace img_prinerix
 
                     case TypData.i32:
                     case TypData.ui32:
-                        Int32[] si32img = null;
+                        Int32[] ai32 = null;
 
                         if (TypData.i32 == plArg.typData)
                         {
-                            si32img = (null == plArg.m_ai32Img)
+                            ai32 = (null == plArg.m_ai32Img)
                                 ? null
                                 : (Int32[])plArg.m_ai32Img.Clone();
-                            misc.CastConv.invMsb(si32img);
+                            misc.CastConv.invMsb(ai32);
                         }
                         else
                         {
-                            si32img = misc.CastConv.convArray(plArg.m_aui32Img);
+                            ai32 = misc.CastConv.convArray(plArg.m_aui32Img);
                         }
 
                         if (1 == plArg.m_iSmpPerPx)
@@ -1145,7 +1145,7 @@ namespace img_prinerix
                             {
                                 ip = filocBmp.GetScanlinePointer(iy);
                                 System.Runtime.InteropServices.Marshal.Copy(
-                                    si32img,
+                                    ai32,
                                     iPxWidTmp * (iPxHeiLoc - iy - 1),
                                     ip,
                                     iPxWidLoc);
@@ -1155,7 +1155,7 @@ namespace img_prinerix
                         break;
 
                     case TypData.f32:
-                        float[] si32fimg = plArg.m_af32Img;
+                        float[] af32 = plArg.m_af32Img;
 
                         if (1 == plArg.m_iSmpPerPx)
                         {
@@ -1167,7 +1167,7 @@ namespace img_prinerix
                             {
                                 ip = filocBmp.GetScanlinePointer(iy);
                                 System.Runtime.InteropServices.Marshal.Copy(
-                                    si32fimg,
+                                    af32,
                                     iPxWidTmp * (iPxHeiLoc - iy - 1),
                                     ip,
                                     iPxWidLoc);
@@ -1183,7 +1183,7 @@ namespace img_prinerix
                             {
                                 ip = filocBmp.GetScanlinePointer(iy);
                                 System.Runtime.InteropServices.Marshal.Copy(
-                                    si32fimg,
+                                    af32,
                                     3 * iPxWidTmp * (iPxHeiLoc - iy - 1),
                                     ip,
                                     3 * iPxWidLoc);
@@ -1199,7 +1199,7 @@ namespace img_prinerix
                             {
                                 ip = filocBmp.GetScanlinePointer(iy);
                                 System.Runtime.InteropServices.Marshal.Copy(
-                                    si32fimg,
+                                    af32,
                                     4 * iPxWidTmp * (iPxHeiLoc - iy - 1),
                                     ip,
                                     4 * iPxWidLoc);
@@ -1209,7 +1209,7 @@ namespace img_prinerix
                         break;
 
                     case TypData.d64:
-                        double[] si64dimg = plArg.m_ad64Img;
+                        double[] ad64Cnv = plArg.m_ad64Img;
 
                         if (1 == plArg.m_iSmpPerPx)
                         {
@@ -1221,7 +1221,7 @@ namespace img_prinerix
                             {
                                 ip = filocBmp.GetScanlinePointer(iy);
                                 System.Runtime.InteropServices.Marshal.Copy(
-                                    si64dimg,
+                                    ad64Cnv,
                                     iPxWidTmp * (iPxHeiLoc - iy - 1),
                                     ip,
                                     iPxWidLoc);
@@ -1237,7 +1237,7 @@ namespace img_prinerix
                             {
                                 ip = filocBmp.GetScanlinePointer(iy);
                                 System.Runtime.InteropServices.Marshal.Copy(
-                                    si64dimg,
+                                    ad64Cnv,
                                     2 * iPxWidTmp * (iPxHeiLoc - iy - 1),
                                     ip,
                                     2 * iPxWidLoc);
