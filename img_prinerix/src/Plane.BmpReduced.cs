@@ -386,10 +386,10 @@ namespace img_prinerix {
 		/// <returns>成功時ビットマップ、不成功時null</returns>
 		public static Bitmap calcBmpFromPlane16(Plane plArg, int iSpinArg, bool isMirrorArg, bool isInvArg, Wlww wlwwArg, Clut clutArg, Gamma gammaArg, out string strErrOut) {
 			Color[] aCol = (clutArg==null)?( Clut.acol8Gray ) : ( clutArg.aCol );
-			Gamma gamm = (gammaArg==null)?( new Gamma(1.0) ) : ( gammaArg );
-			int[] aGam = gamm.getAiGammaByIDep(aCol.Length);
+			Gamma gamma = (gammaArg==null)?( new Gamma(1.0) ) : ( gammaArg );
+			int[] aiGamma = gamma.getAiGammaByIDep(aCol.Length);
 
-			return calcBmpFromPlane16Buf(plArg,iSpinArg,isMirrorArg,isInvArg,wlwwArg,aCol,aGam,out strErrOut);
+			return calcBmpFromPlane16Buf(plArg,iSpinArg,isMirrorArg,isInvArg,wlwwArg,aCol,aiGamma,out strErrOut);
 		}
 
 		/// <summary>プレーンの画像から色付きビットマップを作成</summary>
@@ -608,10 +608,10 @@ namespace img_prinerix {
 		/// <returns>成功時ビットマップ、不成功時null</returns>
 		public static Bitmap calcBmpFromPlane64(Plane plArg, int iSpinArg, bool isMirrorArg, bool isInvArg, Wlww wlwwArg, Clut clutArg, Gamma gammaArg, out string strErrOut) {
 			Color[] aCol = (clutArg==null)?( Clut.acol8Gray ) : ( clutArg.aCol );
-			Gamma gamm = (gammaArg==null)?( new Gamma(1.0) ) : ( gammaArg );
-			int[] aGam = gamm.getAiGammaByIDep(aCol.Length);
+			Gamma gamma = (gammaArg==null)?( new Gamma(1.0) ) : ( gammaArg );
+			int[] aiGamma = gamma.getAiGammaByIDep(aCol.Length);
 
-			return calcBmpFromPlane64Buf(plArg,iSpinArg,isMirrorArg,isInvArg,wlwwArg,aCol,aGam,out strErrOut);
+			return calcBmpFromPlane64Buf(plArg,iSpinArg,isMirrorArg,isInvArg,wlwwArg,aCol,aiGamma,out strErrOut);
 		}
 
 		#endregion
@@ -630,10 +630,10 @@ namespace img_prinerix {
 		/// <returns>部分再構成された画像</returns>
 		public static Bitmap calcBmpFromPlanePart(Plane plArg, System.Drawing.Rectangle rectOrgArg, int iSpinArg, bool isMirrorArg, bool isInvArg, Wlww wlwwArg, Clut clutArg, Gamma gammaArg, out string strErrOut) {
 			Color[] aCol = (clutArg==null)?( Clut.acol8Gray ) : ( clutArg.aCol );
-			Gamma gamm = (gammaArg==null)?( new Gamma(1.0) ) : ( gammaArg );
-			int[] aGam = gamm.getAiGammaByIDep(aCol.Length);
+			Gamma gamma = (gammaArg==null)?( new Gamma(1.0) ) : ( gammaArg );
+			int[] aiGamma = gamma.getAiGammaByIDep(aCol.Length);
 
-			return calcBmpFromPlanePart(plArg,rectOrgArg,iSpinArg,isMirrorArg,isInvArg,wlwwArg,aCol,aGam,out strErrOut);
+			return calcBmpFromPlanePart(plArg,rectOrgArg,iSpinArg,isMirrorArg,isInvArg,wlwwArg,aCol,aiGamma,out strErrOut);
 		}
 
 		#endregion

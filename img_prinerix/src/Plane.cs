@@ -918,11 +918,11 @@ namespace img_prinerix
 
                 int iCol = 0;
                 int  iRow = 0;
-                int yBmp = 0;
+                int iPos = 0;
                 int iPx = 0;
 
             int iColorChannelNum = 3; // RGB
-            int iY = 0; // color plane num 0 1 2 + (a)
+            int iRgb = 0; // color plane num 0 1 2 + (a)
 
             System.Drawing.Color col;
             int iColor;
@@ -952,7 +952,7 @@ namespace img_prinerix
 
                     int iBmpWide = bmpdt.Stride;
                     int iBmpSiz = iBmpWide * bmp.Height;
-                    IntPtr iap = bmpdt. Scan0;
+                    IntPtr pScan0 = bmpdt. Scan0;
                     byte[] aui8 = new byte[iBmpSiz];
 
                     // Invert                   
@@ -963,19 +963,19 @@ namespace img_prinerix
                     {
                         for (iCol = 0; iCol < iXWidth; iCol++)
                         {
-                            yBmp = posBmp.getIPosAtYx(iRow, iCol);
+                            iPos = posBmp.getIPosAtYx(iRow, iCol);
 
-                            for (iY = 0; iY < iColorChannelNum; iY++)
+                            for (iRgb = 0; iRgb < iColorChannelNum; iRgb++)
                             {
                                 iPx = (int)conv.getGrayAtYxs(
-                                    iRow, iCol, aiOffByRgb[iY]);
-                                aui8[yBmp + (2 - iY)] =
+                                    iRow, iCol, aiOffByRgb[iRgb]);
+                                aui8[iPos + (2 - iRgb)] =
                                     (byte)(aiGammaByIDep[iPx ^ iGrayInv]);
                             }                           
                         }
                     }
                     System.Runtime.InteropServices.Marshal.Copy(
-                        aui8, 0, iap, iBmpSiz);
+                        aui8, 0, pScan0, iBmpSiz);
                 }
                 else if (256 < aColPalArg.Length)
                 {
@@ -996,7 +996,7 @@ namespace img_prinerix
 
                     int iBmpWide = bmpdt.Stride;
                     int iBmpSiz = iBmpWide * bmp.Height;
-                    IntPtr iap = bmpdt.Scan0;
+                    IntPtr pScan0 = bmpdt.Scan0;
                     byte[] aui8 = new byte[iBmpSiz];
 
                     // Invert                   
@@ -1011,7 +1011,7 @@ namespace img_prinerix
                     {
                         for (iCol = 0; iCol < iXWidth; iCol++)
                         {
-                            yBmp = posBmp.getIPosAtYx(iRow, iCol);
+                            iPos = posBmp.getIPosAtYx(iRow, iCol);
 
                             if (0 == iColorChannelNum)
                             {
@@ -1021,22 +1021,22 @@ namespace img_prinerix
                             else
                             {
                                 iPx = 0;
-                                for (iY = 0; iY < iColorChannelNum; iY++)
+                                for (iRgb = 0; iRgb < iColorChannelNum; iRgb++)
                                 {
                                     iPx += (int)conv.getGrayAtYxs(
-                                        iRow, iCol, aiOffByRgb[iY]);
+                                        iRow, iCol, aiOffByRgb[iRgb]);
                                 }
-                                iPx /= iY;
+                                iPx /= iRgb;
                             }
                             iColor = (aiGammaByIDep[iPx ^ iGrayInv]);
                             col = aColPalArg[iColor];
-                            aui8[yBmp + 2] = col.R;
-                            aui8[yBmp + 1] = col.G;
-                            aui8[yBmp] = col.B;
+                            aui8[iPos + 2] = col.R;
+                            aui8[iPos + 1] = col.G;
+                            aui8[iPos] = col.B;
                         }
                     }
                     System.Runtime.InteropServices.Marshal.Copy(
-                        aui8, 0, iap, iBmpSiz);
+                        aui8, 0, pScan0, iBmpSiz);
                 }
                 else
                 {
@@ -1061,29 +1061,29 @@ namespace img_prinerix
 
                     int iBmpWide = bmpdt.Stride;
                     int iBmpSiz = iBmpWide * bmp.Height;
-                    IntPtr iap = bmpdt.Scan0;
+                    IntPtr pScan0 = bmpdt.Scan0;
                     byte[] aui8 = new byte[iBmpSiz];
 
                     // Invert                   
                     iGrayInv = isInvArg ? 0xFFFF : 0x0000;
-                    int iiY = 0;
+                    int iCntRgb = 0;
                     // 寄せ合わせ描画
                     for (iRow = 0; iRow < iYHeight; iRow++)
                     {
                         for (iCol = 0; iCol < iXWidth; iCol++)
                         {
-                            yBmp = posBmp.getIPosAtYx(iRow, iCol);
+                            iPos = posBmp.getIPosAtYx(iRow, iCol);
                            
-                            iiY = 0;	// 画素ごとに同じチャネルから
-                            iPx = (int)conv.getGrayAtYxs(iRow, iCol, aiOffByRgb[iiY++%3]);
-                            aui8[yBmp] = (byte)(aiGammaByIDep[iPx ^ iGrayInv]);
+                            iCntRgb = 0;	// 画素ごとに同じチャネルから
+                            iPx = (int)conv.getGrayAtYxs(iRow, iCol, aiOffByRgb[iCntRgb++%3]);
+                            aui8[iPos] = (byte)(aiGammaByIDep[iPx ^ iGrayInv]);
 
 
                         }
                     }
 
                     System.Runtime.InteropServices.Marshal.Copy(
-                        aui8, 0, iap, iBmpSiz);
+                        aui8, 0, pScan0, iBmpSiz);
                 }
                 bmp.UnlockBits(bmpdt);
 
