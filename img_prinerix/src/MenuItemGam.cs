@@ -22,9 +22,9 @@ namespace img_prinerix {
       if (gamMenuArg == null)  return  null;
 
       // ファイルからGamma取得。
-      string  n = gamMenuArg.strPathGamma;
+      string  strPath = gamMenuArg.strPathGamma;
       string  strMsg;
-      Gamma  gamma = Gamma.loadFromFile(n, out strMsg);
+      Gamma  gamma = Gamma.loadFromFile(strPath, out strMsg);
       if (strMsg != null)  MessageBox.Show(frmArg, strMsg, frmArg.Text);
       return  gamma;
     }
@@ -44,7 +44,7 @@ namespace img_prinerix {
       string  strPathMenuTxt = strDirGamArg + @"\menu.txt";
       var  diMenuJpn = Share.getDic(strPathMenuTxt);
       
-      var  diMenuLoc = (System.Collections.Generic.Dictionary<string, string>)null;
+      System.Collections.Generic.Dictionary<string, string>  diMenuLoc = null;
       string  strPathTxtLoc =
         strDirGamArg + @"\menu." + System.Threading.Thread.CurrentThread.CurrentUICulture.Name + ".txt";
       if (!System.IO.File.Exists(strPathTxtLoc)) {
@@ -86,7 +86,7 @@ namespace img_prinerix {
         astrPathGam = astrPath.ToArray();
 
         bool  isAccessModeFlagDone = false;
-        bool  isUserWritabe = false;
+        bool  isUserWritable = false;
 
         // .gammaファイルを処理します。
         foreach (string  strPathGam_i in astrPathGam) {
@@ -105,10 +105,9 @@ namespace img_prinerix {
           smi.Text = strTextMenu;
           smi.Name = "menuGam" + nameGam;
 
-          // strPathIco_i系の処理。静的な.icoが無ければ、.gammaから作成。
-          string  strPathIco_i = strPathIco;
-          string  strPathIco_i__tmp = FileSysPrinerix.MyPath.strPathDirTmp + @"\" +  FileSysPrinerix.MyPath.strNameFileFromPath(strPathIco_i);
-          if (!System.IO.File.Exists(strPathIco_i)) {
+          // strPathIco系の処理。静的な.icoが無ければ、.gammaから作成。
+          string  strPathIcoTmp = FileSysPrinerix.MyPath.strPathDirTmp + @"\" +  FileSysPrinerix.MyPath.strNameFileFromPath(strPathIco);
+          if (!System.IO.File.Exists(strPathIco)) {
             // アクセスフラグを確認しています。一回だけします。
             try {
               if (!isAccessModeFlagDone) {
@@ -118,7 +117,7 @@ namespace img_prinerix {
                   dirSec.GetAccessRules(true, true, typeof(System.Security.Principal.NTAccount));
                 foreach (System.Security.AccessControl.FileSystemAccessRule  fsar  in  rules) {
                   if ( 0 < (  (int)fsar.FileSystemRights  &  (int)System.Security.AccessControl.FileSystemRights.WriteData )) {
-                    isUserWritabe = true;
+                    isUserWritable = true;
                     break;
                   }
                 }
@@ -126,20 +125,20 @@ namespace img_prinerix {
               }
 
               // 書込み権限があれば、アイコンを作成します。
-              if (isUserWritabe) {
-                if (!Gamma.makeIconFromFileGamma(strPathGam_i, strPathIco_i__tmp, frmArg)) {
+              if (isUserWritable) {
+                if (!Gamma.makeIconFromFileGamma(strPathGam_i, strPathIcoTmp, frmArg)) {
                   string strAppRun =  System.IO.Path.Combine(Application.StartupPath, "runas_cp.exe");
                   bool isDone =
-                    Share.RunElevated(strAppRun, "\"" + strPathIco_i__tmp +"\" \"" + strPathIco_i +  "\"", frmArg, true, false, false);
+                    Share.RunElevated(strAppRun, "\"" + strPathIcoTmp +"\" \"" + strPathIco +  "\"", frmArg, true, false, false);
                   if (!isDone) {
-                    Share.RunElevated(strAppRun, "\"" + strPathIco_i__tmp +"\" \"" + strPathIco_i +  "\"", frmArg, true, false, true);
+                    Share.RunElevated(strAppRun, "\"" + strPathIcoTmp +"\" \"" + strPathIco +  "\"", frmArg, true, false, true);
                   }
                 }
               }
             } catch {}
           }
-          if (System.IO.File.Exists(strPathIco_i)) {
-            smi.Image = new System.Drawing.Bitmap(strPathIco_i);
+          if (System.IO.File.Exists(strPathIco)) {
+            smi.Image = new System.Drawing.Bitmap(strPathIco);
           }
 
 
