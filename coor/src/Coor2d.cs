@@ -200,9 +200,9 @@ namespace coor {
 			return calcSpline();
 		}
 		// データを配列座標で設定する
-		public bool setData(double[] adXArg, double[] AdYArg) {
-			if (adXArg == null || AdYArg == null) return true;
-			if (adXArg.Length != AdYArg.Length) return true;
+		public bool setData(double[] adXArg, double[] adYArg) {
+			if (adXArg == null || adYArg == null) return true;
+			if (adXArg.Length != adYArg.Length) return true;
 
 			// 筆順が成り立たないときは落とす。
 			for (int i = 1; i < adXArg.Length; i++) {
@@ -210,7 +210,7 @@ namespace coor {
 			}
 
 			m_adX = adXArg;
-			m_adY = AdYArg;
+			m_adY = adYArg;
 
 			return calcSpline();
 		}

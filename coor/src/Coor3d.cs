@@ -9,7 +9,7 @@ namespace coor {
 		private void ini() {
 			m_dX = 0;
 			m_dY = 0;
-			m_dX = 0;
+			m_dZ = 0;
 			m_isUsed = false;
 		}
 
