@@ -243,11 +243,6 @@ namespace img_prinerix {
       }
 
       System.Array arySrc;
-      int iPxWidFric = m_iPxWid;
-      int rem = m_iPxWid % 4;
-      if (0 < rem) {
-        iPxWidFric += 4 - rem;
-      }
 
       Plane plDstn = new Plane(
               m_typData,

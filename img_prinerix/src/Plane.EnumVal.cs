@@ -241,8 +241,7 @@ public double getD64ValAt(int iXArg, int iYArg) {
 	if (1 < iLen) {
 		dRet /= iLen;
 	}
-	double dRet1 = getD64DecRiRs(dRet);
-	return dRet1;
+	return getD64DecRiRs(dRet);
 }
 
 /// 3次元静止画像の場合のアクセサ．他は出来るだけ使わないでください；将来新しい型が増えたときにswitch-case文を増やすので．

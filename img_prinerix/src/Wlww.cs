@@ -146,7 +146,7 @@ namespace img_prinerix{
     public decimal decWl
     {
       get{
-        return ( (double)decimal.MaxValue < m_dWl ? decimal.MaxValue : ( (double)decimal.MinValue > m_dWl ? decimal.MinValue : (decimal)(double)m_dWl ) );
+        return ( (double)decimal.MaxValue < m_dWl ? decimal.MaxValue : ( (double)decimal.MinValue > m_dWl ? decimal.MinValue : (decimal)m_dWl ) );
       }
     }
     public double dWw
@@ -164,7 +164,7 @@ namespace img_prinerix{
     public decimal decWw
     {
       get{
-        return ( (double)decimal.MaxValue < m_dWw ? decimal.MaxValue : ( (double)decimal.MinValue > m_dWw ? decimal.MinValue : (decimal)(double)m_dWw ) );
+        return ( (double)decimal.MaxValue < m_dWw ? decimal.MaxValue : ( (double)decimal.MinValue > m_dWw ? decimal.MinValue : (decimal)m_dWw ) );
       }
     }
 
@@ -177,7 +177,7 @@ namespace img_prinerix{
     {
       get{
         double dTmp = dMax;
-        return ( (double)decimal.MaxValue < dTmp ? decimal.MaxValue : ( (double)decimal.MinValue > dTmp ? decimal.MinValue : (decimal)(double)dTmp ) );
+        return ( (double)decimal.MaxValue < dTmp ? decimal.MaxValue : ( (double)decimal.MinValue > dTmp ? decimal.MinValue : (decimal)dTmp ) );
       }
     }
     public double dMin { 
@@ -189,7 +189,7 @@ namespace img_prinerix{
     {
       get{
         double dTmp = dMin;
-        return ( (double)decimal.MaxValue < dTmp ? decimal.MaxValue : ( (double)decimal.MinValue > dTmp ? decimal.MinValue : (decimal)(double)dTmp ) );
+        return ( (double)decimal.MaxValue < dTmp ? decimal.MaxValue : ( (double)decimal.MinValue > dTmp ? decimal.MinValue : (decimal)dTmp ) );
       }
     }
 
