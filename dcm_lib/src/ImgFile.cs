@@ -173,25 +173,25 @@ namespace dcm_lib
 
             string strMsState = null;
 
-            Plane.DecImg[] ady = null;
+            Plane.DecImg[] aDecImg = null;
             if (10 <= adBuff.Length && 0xff == adBuff[0] && 0xd8 == adBuff[1] && 0xff == adBuff[2])
             {
                 if (0xe0 == adBuff[3] &&
                     0x4a == adBuff[6] && 0x46 == adBuff[7] && 0x49 == adBuff[8] && 0x46 == adBuff[9])
                 {
-                    ady = new Plane.DecImg[] { Plane.DecImg.IMAGEIO, Plane.DecImg.FreeImage, };
+                    aDecImg = new Plane.DecImg[] { Plane.DecImg.IMAGEIO, Plane.DecImg.FreeImage, };
                 }
                 else if (0xc3 == adBuff[3] && 0x00 == adBuff[4] && 0x0B == adBuff[5] && 0x10 == adBuff[6])
                 {
-                    ady = new Plane.DecImg[] { Plane.DecImg.IJGless, Plane.DecImg.IMAGEIO, Plane.DecImg.FreeImage, Plane.DecImg.CharLs, };
+                    aDecImg = new Plane.DecImg[] { Plane.DecImg.IJGless, Plane.DecImg.IMAGEIO, Plane.DecImg.FreeImage, Plane.DecImg.CharLs, };
                 }
                 else if (0xF7 == adBuff[3] && 0x00 == adBuff[4])
                 {
-                    ady = new Plane.DecImg[] { Plane.DecImg.CharLs, Plane.DecImg.IMAGEIO, Plane.DecImg.FreeImage, Plane.DecImg.IJGless, };
+                    aDecImg = new Plane.DecImg[] { Plane.DecImg.CharLs, Plane.DecImg.IMAGEIO, Plane.DecImg.FreeImage, Plane.DecImg.IJGless, };
                 }
                 else
                 {
-                    ady = new Plane.DecImg[] { Plane.DecImg.IMAGEIO, Plane.DecImg.FreeImage, };
+                    aDecImg = new Plane.DecImg[] { Plane.DecImg.IMAGEIO, Plane.DecImg.FreeImage, };
                 }
             }
             else
@@ -199,32 +199,32 @@ namespace dcm_lib
                 string strEx = MyPath.strExtFromFile(strFileArg).ToLower();
                 if (strEx == ".ljpg" || strEx == ".ljpeg")
                 {
-                    ady = new Plane.DecImg[] { Plane.DecImg.IJGless, Plane.DecImg.IMAGEIO, Plane.DecImg.FreeImage, Plane.DecImg.CharLs, };
+                    aDecImg = new Plane.DecImg[] { Plane.DecImg.IJGless, Plane.DecImg.IMAGEIO, Plane.DecImg.FreeImage, Plane.DecImg.CharLs, };
 
                 }
                 else if (strEx == ".jpegls" || strEx == ".jpls" || strEx == ".jls")
                 {
-                    ady = new Plane.DecImg[] { Plane.DecImg.CharLs, Plane.DecImg.IMAGEIO, Plane.DecImg.FreeImage, Plane.DecImg.IJGless, };
+                    aDecImg = new Plane.DecImg[] { Plane.DecImg.CharLs, Plane.DecImg.IMAGEIO, Plane.DecImg.FreeImage, Plane.DecImg.IJGless, };
                 }
                 else if (strEx == ".jp2" || strEx == ".j2c" || strEx == ".j2k" || strEx == ".jpf" || strEx == ".jpm" || strEx == ".jpx" || strEx == ".mj2")
                 {
-                    ady = new Plane.DecImg[] { Plane.DecImg.FreeImage, Plane.DecImg.IMAGEIO, Plane.DecImg.CharLs, };
+                    aDecImg = new Plane.DecImg[] { Plane.DecImg.FreeImage, Plane.DecImg.IMAGEIO, Plane.DecImg.CharLs, };
                 }
             }
-            if (ady == null)
+            if (aDecImg == null)
             {
-                ady = new Plane.DecImg[] { Plane.DecImg.IMAGEIO, Plane.DecImg.FreeImage, Plane.DecImg.CharLs, };
+                aDecImg = new Plane.DecImg[] { Plane.DecImg.IMAGEIO, Plane.DecImg.FreeImage, Plane.DecImg.CharLs, };
             }
-            List<Plane.DecImg> ld = new List<Plane.DecImg>(ady);
+            List<Plane.DecImg> lisDecImg = new List<Plane.DecImg>(aDecImg);
 
             try
             {
-                while (0 < ld.Count)
+                while (0 < lisDecImg.Count)
                 {
-                    Plane.DecImg di = ld[0];
-                    ld.RemoveAt(0);
+                    Plane.DecImg decImg = lisDecImg[0];
+                    lisDecImg.RemoveAt(0);
 
-                    switch (di)
+                    switch (decImg)
                     {
                         case Plane.DecImg.CharLs:
                             m_plImg = Plane.calcPlaneFromBstrImgByCharLs(bs, Plane.Bool3.depend_, 1.0, 0.0, out strMsState);
