@@ -340,7 +340,7 @@ namespace img_prinerix {
                     bmpRet = new Bitmap((iSpinArg % 2 == 0) ? rectOrgArg.Width : rectOrgArg.Height, (iSpinArg % 2 == 0) ? rectOrgArg.Height : rectOrgArg.Width,
                                     PixelFormat.Format8bppIndexed);
                     // パレットの初期設定
-                    ColorPalette colPalette = (ColorPalette)bmpRet.Palette;
+                    ColorPalette colPalette = bmpRet.Palette;
                     Array.Copy(aColPalArg, colPalette.Entries, aColPalArg.Length);
                     bmpRet.Palette = colPalette;
                     // ******** 処理用バイト配列作成 ********

@@ -11,7 +11,7 @@ namespace img_prinerix
         public Plane(UInt16[] aui16Arg, int iHeiArg, int iWidArg, int iSmpArg, double dRsArg, double dRiArg, Int32[] aiOffByRgbArg)
         {
             m_aui16Img = aui16Arg;
-            m_arImg = (Array)m_aui16Img;
+            m_arImg = m_aui16Img;
             m_typData = TypData.ui16;
             ini(iHeiArg, iWidArg, iSmpArg, dRsArg, dRiArg, aiOffByRgbArg); 
             m_bufPl = new BufPlane(m_aui16Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
@@ -22,7 +22,7 @@ namespace img_prinerix
         public Plane(Int32[] ai32Arg, int iHeiArg, int iWidArg, int iSmpArg, double dRsArg, double dRiArg, Int32[] aiOffByRgbArg)
         {
             m_ai32Img = ai32Arg;
-            m_arImg = (Array)m_ai32Img;
+            m_arImg = m_ai32Img;
             m_typData = TypData.i32;
             ini(iHeiArg, iWidArg, iSmpArg, dRsArg, dRiArg, aiOffByRgbArg); 
             m_bufPl = new BufPlane(m_ai32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
@@ -33,7 +33,7 @@ namespace img_prinerix
         public Plane(UInt32[] aui32Arg, int iHeiArg, int iWidArg, int iSmpArg, double dRsArg, double dRiArg, Int32[] aiOffByRgbArg)
         {
             m_aui32Img = aui32Arg;
-            m_arImg = (Array)m_aui32Img;
+            m_arImg = m_aui32Img;
             m_typData = TypData.ui32;
             ini(iHeiArg, iWidArg, iSmpArg, dRsArg, dRiArg, aiOffByRgbArg); 
             m_bufPl = new BufPlane(m_aui32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
@@ -44,7 +44,7 @@ namespace img_prinerix
         public Plane(Int64[] ai64Arg, int iHeiArg, int iWidArg, int iSmpArg, double dRsArg, double dRiArg, Int32[] aiOffByRgbArg)
         {
             m_ai64Img = ai64Arg;
-            m_arImg = (Array)m_ai64Img;
+            m_arImg = m_ai64Img;
             m_typData = TypData.i64;
             ini(iHeiArg, iWidArg, iSmpArg, dRsArg, dRiArg, aiOffByRgbArg); 
             m_bufPl = new BufPlane(m_ai64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
@@ -55,7 +55,7 @@ namespace img_prinerix
         public Plane(UInt64[] aui64Arg, int iHeiArg, int iWidArg, int iSmpArg, double dRsArg, double dRiArg, Int32[] aiOffByRgbArg)
         {
             m_aui64Img = aui64Arg;
-            m_arImg = (Array)m_aui64Img;
+            m_arImg = m_aui64Img;
             m_typData = TypData.ui64;
             ini(iHeiArg, iWidArg, iSmpArg, dRsArg, dRiArg, aiOffByRgbArg); 
             m_bufPl = new BufPlane(m_aui64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
@@ -66,7 +66,7 @@ namespace img_prinerix
         public Plane(Single[] af32Arg, int iHeiArg, int iWidArg, int iSmpArg, double dRsArg, double dRiArg, Int32[] aiOffByRgbArg)
         {
             m_af32Img = af32Arg;
-            m_arImg = (Array)m_af32Img;
+            m_arImg = m_af32Img;
             m_typData = TypData.f32;
             ini(iHeiArg, iWidArg, iSmpArg, dRsArg, dRiArg, aiOffByRgbArg);
             m_bufPl = new BufPlane(m_af32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
@@ -77,7 +77,7 @@ namespace img_prinerix
         public Plane(Double[] ad64Arg, int iHeiArg, int iWidArg, int iSmpArg, double dRsArg, double dRiArg, Int32[] aiOffByRgbArg)
         {
             m_ad64Img = ad64Arg;
-            m_arImg = (Array)m_ad64Img;
+            m_arImg = m_ad64Img;
             m_typData = TypData.d64;
             ini(iHeiArg, iWidArg, iSmpArg, dRsArg, dRiArg, aiOffByRgbArg);
             m_bufPl = new BufPlane(m_ad64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
@@ -94,14 +94,14 @@ namespace img_prinerix
                 if (isSignedArg)
                 {
                     m_ai8Img = new SByte[m_iSmpWid * m_iPxHei];
-                    m_arImg = (Array)m_ai8Img;
+                    m_arImg = m_ai8Img;
                     m_typData = TypData.i8;
                     m_bufPl = new BufPlane(m_ai8Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                 }
                 else
                 {
                     m_aui8Img = new Byte[m_iSmpAll];
-                    m_arImg = (Array)m_aui8Img;
+                    m_arImg = m_aui8Img;
                     m_typData = TypData.ui8;
                     m_bufPl = new BufPlane(m_aui8Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                 }
@@ -111,14 +111,14 @@ namespace img_prinerix
                 if (isSignedArg)
                 {
                     m_ai16Img = new Int16[m_iSmpAll];
-                    m_arImg = (Array)m_ai16Img;
+                    m_arImg = m_ai16Img;
                     m_typData = TypData.i16;
                     m_bufPl = new BufPlane(m_ai16Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                 }
                 else
                 {
                     m_aui16Img = new UInt16[m_iSmpAll];
-                    m_arImg = (Array)m_aui16Img;
+                    m_arImg = m_aui16Img;
                     m_typData = TypData.ui16;
                     m_bufPl = new BufPlane(m_aui16Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                 }
@@ -128,14 +128,14 @@ namespace img_prinerix
                 if (isSignedArg)
                 {
                     m_ai32Img = new Int32[m_iSmpAll];
-                    m_arImg = (Array)m_ai32Img;
+                    m_arImg = m_ai32Img;
                     m_typData = TypData.i32;
                     m_bufPl = new BufPlane(m_ai32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                 }
                 else
                 {
                     m_aui32Img = new UInt32[m_iSmpAll];
-                    m_arImg = (Array)m_aui32Img;
+                    m_arImg = m_aui32Img;
                     m_typData = TypData.ui32;
                     m_bufPl = new BufPlane(m_aui32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                 }
@@ -145,14 +145,14 @@ namespace img_prinerix
                 if (isSignedArg)
                 {
                     m_ai64Img = new Int64[m_iSmpAll];
-                    m_arImg = (Array)m_ai64Img;
+                    m_arImg = m_ai64Img;
                     m_typData = TypData.i64;
                     m_bufPl = new BufPlane(m_ai64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                 }
                 else
                 {
                     m_aui64Img = new UInt64[m_iSmpAll];
-                    m_arImg = (Array)m_aui64Img;
+                    m_arImg = m_aui64Img;
                     m_typData = TypData.ui64;
                     m_bufPl = new BufPlane(m_aui64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                 }
@@ -168,52 +168,52 @@ namespace img_prinerix
             {
                 case TypData.i8:
                     m_ai8Img = new SByte[m_iSmpAll];
-                    m_arImg = (Array)m_ai8Img;
+                    m_arImg = m_ai8Img;
                     m_bufPl = new BufPlane(m_ai8Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                     break;
                 case TypData.ui8:
                     m_aui8Img = new Byte[m_iSmpAll];
-                    m_arImg = (Array)m_aui8Img;
+                    m_arImg = m_aui8Img;
                     m_bufPl = new BufPlane(m_aui8Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                     break;
                 case TypData.i16:
                     m_ai16Img = new Int16[m_iSmpAll];
-                    m_arImg = (Array)m_ai16Img;
+                    m_arImg = m_ai16Img;
                     m_bufPl = new BufPlane(m_ai16Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                     break;
                 case TypData.ui16:
                     m_aui16Img = new UInt16[m_iSmpAll];
-                    m_arImg = (Array)m_aui16Img;
+                    m_arImg = m_aui16Img;
                     m_bufPl = new BufPlane(m_aui16Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                     break;
                 case TypData.i32:
                     m_ai32Img = new Int32[m_iSmpAll];
-                    m_arImg = (Array)m_ai32Img;
+                    m_arImg = m_ai32Img;
                     m_bufPl = new BufPlane(m_ai32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                     break;
                 case TypData.ui32:
                     m_aui32Img = new UInt32[m_iSmpAll];
-                    m_arImg = (Array)m_aui32Img;
+                    m_arImg = m_aui32Img;
                     m_bufPl = new BufPlane(m_aui32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                     break;
                 case TypData.i64:
                     m_ai64Img = new Int64[m_iSmpAll];
-                    m_arImg = (Array)m_ai64Img;
+                    m_arImg = m_ai64Img;
                     m_bufPl = new BufPlane(m_ai64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                     break;
                 case TypData.ui64:
                     m_aui64Img = new UInt64[m_iSmpAll];
-                    m_arImg = (Array)m_aui64Img;
+                    m_arImg = m_aui64Img;
                     m_bufPl = new BufPlane(m_aui64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                     break;
                 case TypData.f32:
                     m_af32Img = new Single[m_iSmpAll];
-                    m_arImg = (Array)m_af32Img;
+                    m_arImg = m_af32Img;
                     m_bufPl = new BufPlane(m_af32Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                     break;
                 case TypData.d64:
                     m_ad64Img = new Double[m_iSmpAll];
-                    m_arImg = (Array)m_ad64Img;
+                    m_arImg = m_ad64Img;
                     m_bufPl = new BufPlane(m_ad64Img, m_iPxHei, m_iPxWid, m_iSmpPerPx, m_dRs, m_dRi, m_aiOffByRgb);
                     break;
             }
@@ -238,34 +238,34 @@ namespace img_prinerix
             { retPl.m_aiOffByRgb = new Int32[m_aiOffByRgb.Length]; Array.Copy(m_aiOffByRgb, retPl.m_aiOffByRgb, m_aiOffByRgb.Length); }
 
             if (null != m_ai8Img)
-            { retPl.m_ai8Img = new SByte[m_ai8Img.Length]; retPl.m_arImg = (Array)retPl.m_ai8Img; Array.Copy(m_ai8Img, retPl.m_ai8Img, m_ai8Img.Length); }
+            { retPl.m_ai8Img = new SByte[m_ai8Img.Length]; retPl.m_arImg = retPl.m_ai8Img; Array.Copy(m_ai8Img, retPl.m_ai8Img, m_ai8Img.Length); }
 
             if (null != m_aui8Img)
-            { retPl.m_aui8Img = new Byte[m_aui8Img.Length]; retPl.m_arImg = (Array)retPl.m_aui8Img; Array.Copy(m_aui8Img, retPl.m_aui8Img, m_aui8Img.Length); }
+            { retPl.m_aui8Img = new Byte[m_aui8Img.Length]; retPl.m_arImg = retPl.m_aui8Img; Array.Copy(m_aui8Img, retPl.m_aui8Img, m_aui8Img.Length); }
 
             if (null != m_ai16Img)
-            { retPl.m_ai16Img = new Int16[m_ai16Img.Length]; retPl.m_arImg = (Array)retPl.m_ai16Img; Array.Copy(m_ai16Img, retPl.m_ai16Img, m_ai16Img.Length); }
+            { retPl.m_ai16Img = new Int16[m_ai16Img.Length]; retPl.m_arImg = retPl.m_ai16Img; Array.Copy(m_ai16Img, retPl.m_ai16Img, m_ai16Img.Length); }
 
             if (null != m_aui16Img)
-            { retPl.m_aui16Img = new UInt16[m_aui16Img.Length]; retPl.m_arImg = (Array)retPl.m_aui16Img; Array.Copy(m_aui16Img, retPl.m_aui16Img, m_aui16Img.Length); }
+            { retPl.m_aui16Img = new UInt16[m_aui16Img.Length]; retPl.m_arImg = retPl.m_aui16Img; Array.Copy(m_aui16Img, retPl.m_aui16Img, m_aui16Img.Length); }
 
             if (null != m_ai32Img)
-            { retPl.m_ai32Img = new Int32[m_ai32Img.Length]; retPl.m_arImg = (Array)retPl.m_ai32Img; Array.Copy(m_ai32Img, retPl.m_ai32Img, m_ai32Img.Length); }
+            { retPl.m_ai32Img = new Int32[m_ai32Img.Length]; retPl.m_arImg = retPl.m_ai32Img; Array.Copy(m_ai32Img, retPl.m_ai32Img, m_ai32Img.Length); }
 
             if (null != m_aui32Img)
-            { retPl.m_aui32Img = new UInt32[m_aui32Img.Length]; retPl.m_arImg = (Array)retPl.m_aui32Img; Array.Copy(m_aui32Img, retPl.m_aui32Img, m_aui32Img.Length); }
+            { retPl.m_aui32Img = new UInt32[m_aui32Img.Length]; retPl.m_arImg = retPl.m_aui32Img; Array.Copy(m_aui32Img, retPl.m_aui32Img, m_aui32Img.Length); }
 
             if (null != m_ai64Img)
-            { retPl.m_ai64Img = new Int64[m_ai64Img.Length]; retPl.m_arImg = (Array)retPl.m_ai64Img; Array.Copy(m_ai64Img, retPl.m_ai64Img, m_ai64Img.Length); }
+            { retPl.m_ai64Img = new Int64[m_ai64Img.Length]; retPl.m_arImg = retPl.m_ai64Img; Array.Copy(m_ai64Img, retPl.m_ai64Img, m_ai64Img.Length); }
 
             if (null != m_aui64Img)
-            { retPl.m_aui64Img = new UInt64[m_aui64Img.Length]; retPl.m_arImg = (Array)retPl.m_aui64Img; Array.Copy(m_aui64Img, retPl.m_aui64Img, m_aui64Img.Length); }
+            { retPl.m_aui64Img = new UInt64[m_aui64Img.Length]; retPl.m_arImg = retPl.m_aui64Img; Array.Copy(m_aui64Img, retPl.m_aui64Img, m_aui64Img.Length); }
 
             if (null != m_af32Img)
-            { retPl.m_af32Img = new Single[m_af32Img.Length]; retPl.m_arImg = (Array)retPl.m_af32Img; Array.Copy(m_af32Img, retPl.m_af32Img, m_af32Img.Length); }
+            { retPl.m_af32Img = new Single[m_af32Img.Length]; retPl.m_arImg = retPl.m_af32Img; Array.Copy(m_af32Img, retPl.m_af32Img, m_af32Img.Length); }
 
             if (null != m_ad64Img)
-            { retPl.m_ad64Img = new Double[m_ad64Img.Length]; retPl.m_arImg = (Array)retPl.m_ad64Img; Array.Copy(m_ad64Img, retPl.m_ad64Img, m_ad64Img.Length); }
+            { retPl.m_ad64Img = new Double[m_ad64Img.Length]; retPl.m_arImg = retPl.m_ad64Img; Array.Copy(m_ad64Img, retPl.m_ad64Img, m_ad64Img.Length); }
 
             retPl.isCached = isCached;
             retPl.m_dDataMax = Double.MinValue;
@@ -438,52 +438,52 @@ namespace img_prinerix
             {
                 case TypData.ui8:
                     m_aui8Img = new Byte[iSmpAll];
-                    m_arImg = (Array)m_aui8Img;
+                    m_arImg = m_aui8Img;
                     for (int i = 0; i < iSmpAll; i++) { m_aui8Img[i] = getUi8Val(i); }
                     break;
                 case TypData.i8:
                     m_ai8Img = new SByte[iSmpAll];
-                    m_arImg = (Array)m_ai8Img;
+                    m_arImg = m_ai8Img;
                     for (int i = 0; i < iSmpAll; i++) { m_ai8Img[i] = getI8Val(i); }
                     break;
                 case TypData.ui16:
                     m_aui16Img = new UInt16[iSmpAll];
-                    m_arImg = (Array)m_aui16Img;
+                    m_arImg = m_aui16Img;
                     for (int i = 0; i < iSmpAll; i++) { m_aui16Img[i] = getUi16Val(i); }
                     break;
                 case TypData.i16:
                     m_ai16Img = new Int16[iSmpAll];
-                    m_arImg = (Array)m_ai16Img;
+                    m_arImg = m_ai16Img;
                     for (int i = 0; i < iSmpAll; i++) { m_ai16Img[i] = getI16Val(i); }
                     break;
                 case TypData.ui32:
                     m_aui32Img = new UInt32[iSmpAll];
-                    m_arImg = (Array)m_aui32Img;
+                    m_arImg = m_aui32Img;
                     for (int i = 0; i < iSmpAll; i++) { m_aui32Img[i] = getUi32Val(i); }
                     break;
                 case TypData.i32:
                     m_ai32Img = new Int32[iSmpAll];
-                    m_arImg = (Array)m_ai32Img;
+                    m_arImg = m_ai32Img;
                     for (int i = 0; i < iSmpAll; i++) { m_ai32Img[i] = getI32Val(i); }
                     break;
                 case TypData.ui64:
                     m_aui64Img = new UInt64[iSmpAll];
-                    m_arImg = (Array)m_aui64Img;
+                    m_arImg = m_aui64Img;
                     for (int i = 0; i < iSmpAll; i++) { m_aui64Img[i] = getUi64Val(i); }
                     break;
                 case TypData.i64:
                     m_ai64Img = new Int64[iSmpAll];
-                    m_arImg = (Array)m_ai64Img;
+                    m_arImg = m_ai64Img;
                     for (int i = 0; i < iSmpAll; i++) { m_ai64Img[i] = getI64Val(i); }
                     break;
                 case TypData.f32:
                     m_af32Img = new Single[iSmpAll];
-                    m_arImg = (Array)m_af32Img;
+                    m_arImg = m_af32Img;
                     for (int i = 0; i < iSmpAll; i++) { m_af32Img[i] = getF32Val(i); }
                     break;
                 case TypData.d64:
                     m_ad64Img = new Double[iSmpAll];
-                    m_arImg = (Array)m_ad64Img;
+                    m_arImg = m_ad64Img;
                     for (int i = 0; i < iSmpAll; i++) { m_ad64Img[i] = getD64Val(i); }
                     break;
                 default: break;

@@ -335,13 +335,13 @@ namespace img_prinerix
                         }
                         else
                         {
-                            drate = (dValueMin - dValueMax) / (double)dValueMax;
+                            drate = (dValueMin - dValueMax) / dValueMax;
                             drate = (0.03 + drate) / (0.1 + drate);
                         }
                         dAve = 0;
-                        foreach (double iData in lsValue)
+                        foreach (double dData in lsValue)
                         {
-                            dAve += iData;
+                            dAve += dData;
                         }
                         dAve = dAve / lsValue.Count;
 
