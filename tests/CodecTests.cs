@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using buf_prinerix;
 using img_prinerix;
+using img_prinerix.Properties;
 using Xunit;
 using TypData = img_prinerix.Plane.TypData;
 
@@ -50,11 +51,11 @@ public class CodecTests {
 		// どの復号器も読めないバイト列
 		byte[] abyBad = Enumerable.Range(1, 100).Select(i => (byte)i).ToArray();
 		Assert.Null(Plane.calcPlaneFromBstrByFreeImage(bsOf(abyBad), false, 1, 0, out strErr));
-		Assert.StartsWith(img_prinerix.Properties.Plane_str.calcPlaneFromBstrByFreeImage_Error, strErr);
+		Assert.StartsWith(Plane_str.calcPlaneFromBstrByFreeImage_Error, strErr);
 		Assert.Null(Plane.calcPlaneFromBstrByDotNet(bsOf(abyBad), out strErr));
-		Assert.StartsWith(img_prinerix.Properties.Plane_str.calcPlaneFromBstrByDotNet_Error, strErr);
+		Assert.StartsWith(Plane_str.calcPlaneFromBstrByDotNet_Error, strErr);
 		Assert.Equal(0, Plane.calcDepthOfFreeImage(bsOf(abyBad), out strErr));
-		Assert.StartsWith(img_prinerix.Properties.Plane_str.calcDepthOfFreeImage_Error, strErr);
+		Assert.StartsWith(Plane_str.calcDepthOfFreeImage_Error, strErr);
 		Assert.Null(Plane.calcPlaneFromBstrImgByCharLs(bsOf(abyBad), Plane.Bool3.depend_, 1, 0, out strErr));
 		Assert.NotNull(strErr);
 		Assert.Equal(0, Plane.calcDepthOfCharLs(bsOf(abyBad), false));
